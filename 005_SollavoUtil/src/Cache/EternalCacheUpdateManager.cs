@@ -1,0 +1,21 @@
+using Sollavo.Util;
+using System;
+
+namespace Sollavo.Util.Cache {
+    /// <summary>
+    /// Always reports the same fixed date, one day after MinValue. Buckets fill once and never see
+    /// a newer source date again.
+    /// </summary>
+    public class EternalCacheUpdateManager : ICacheUpdateManager {
+        public EternalCacheUpdateManager() { /* empty constructor */}
+
+        //
+        // METHODS
+        //
+
+        public DateTime getSourceUpdateDate(ICacheBucket bucket) {
+            DateTime before = DateTime.MinValue;
+            return before.AddDays(1.0);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Sollavo.Util.Charts
+{
+    public enum ChartZoomType
+    {
+        None,
+        XAxis,
+        YAxis,
+        Both
+    }
+}

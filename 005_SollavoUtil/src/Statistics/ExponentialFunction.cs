@@ -1,0 +1,64 @@
+using System;
+
+namespace Sollavo.Util.Statistics
+{
+	/// <summary>
+	/// y = a + b*exp(c*x). For example a=1, b=2, c=0 gives 3 for every x. A large c*x overflows to
+	/// infinity.
+	/// </summary>
+	[Serializable]
+	public class ExponentialFunction: ICurve
+	{
+		private double m_aFactor;
+		private double m_bFactor;
+		private double m_cFactor;
+
+		public ExponentialFunction(double aFactor, double bFactor, double cFactor)
+		{
+			m_aFactor = aFactor;
+			m_bFactor = bFactor;
+			m_cFactor = cFactor;
+		}
+
+		/// <summary>
+		/// Returns the A Factor in <tt>y = a + b*exp(c*x)</tt> such that
+		/// <i>a</i> is returned.
+		/// </summary>
+		public double AFactor
+		{
+			get
+			{
+				return m_aFactor;
+			}
+		}
+
+		/// <summary>
+		/// Returns the B Factor in <tt>y = a + b*exp(c*x)</tt> such that
+		/// <i>b</i> is returned.
+		/// </summary>
+		public double BFactor
+		{
+			get
+			{
+				return m_bFactor;
+			}
+		}
+
+		/// <summary>
+		/// Returns the C Factor in <tt>y = a + b*exp(c*x)</tt> such that
+		/// <i>c</i> is returned.
+		/// </summary>
+		public double CFactor
+		{
+			get
+			{
+				return m_cFactor;
+			}
+		}
+
+		public double getYValue(double xValue)
+		{
+			return m_aFactor+(m_bFactor*Math.Exp(m_cFactor*xValue));
+		}
+	}
+}

@@ -1,0 +1,55 @@
+using System;
+using Sollavo.TalvelixApiCommon.DataModel;
+
+namespace Sollavo.TalvelixComAddin.Forms
+{
+    /// <summary>
+    /// Drop-down item text. "None" shows as "&lt;Select...&gt;", the same text as the form's
+    /// DEFAULT.
+    /// </summary>
+    public class MarginDisplayItem
+    {
+        private const string TOP_BY = "Top By";
+        private const string BOTTOM_BY = "Bottom By";
+
+        private RankMaximum m_rankMaximum;
+        
+        public MarginDisplayItem(RankMaximum rank)
+        {
+            m_rankMaximum = rank;
+        }
+
+        public RankMaximum RankMaximum
+        {
+            get { return m_rankMaximum; }
+            set { m_rankMaximum = value; }
+        }
+
+        public override string ToString()
+        {
+            if (m_rankMaximum != null)
+            {
+                string rt = AddinHelper.GetRankMaximumDisplayName(m_rankMaximum);
+
+                if (rt.Equals("None", StringComparison.InvariantCultureIgnoreCase))
+                    return "<Select...>";
+
+                // The +1 also drops the space after the prefix, e.g. "Bottom By Size" gives
+                // trimLen 10 and "Size".
+                int trimLen = 0;
+                if (rt.StartsWith(TOP_BY, StringComparison.InvariantCultureIgnoreCase))
+                    trimLen = TOP_BY.Length + 1;
+                else if (rt.StartsWith(BOTTOM_BY, StringComparison.InvariantCultureIgnoreCase))
+                    trimLen = BOTTOM_BY.Length + 1;
+
+                if (trimLen > 0)
+                    rt = rt.Substring(trimLen, rt.Length - trimLen);
+                return rt;
+            }
+            else
+            {
+                return base.ToString();
+            }
+        }
+    }
+}
