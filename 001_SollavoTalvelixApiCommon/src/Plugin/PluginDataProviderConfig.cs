@@ -139,17 +139,17 @@ namespace Sollavo.TalvelixApiCommon.Plugin
 
                         if (newVersion > existingVersion)
                         {
-                            LogHelper.log(String.Format("Removing Plugin {0} Version={1}", existingProviderFactory.Metadata.Name, existingProviderFactory.Metadata.Version));
+                            LogHelper.log(String.Format("Removing Plugin {0} Version={1}", existingProviderFactory.Metadata.Name, existingProviderFactory.Metadata.Version), LogLevel.INFO);
                             newProviderMap.Remove(providerFactory.Metadata.Name);
 
-                            LogHelper.log(String.Format("Adding Plugin {0} Version={1}", providerFactory.Metadata.Name, providerFactory.Metadata.Version));
+                            LogHelper.log(String.Format("Adding Plugin {0} Version={1}", providerFactory.Metadata.Name, providerFactory.Metadata.Version), LogLevel.INFO);
                             newProviderMap.Add(providerFactory.Metadata.Name, providerFactory);
                         }
                     }
                     else
                     {
                         // Add new data provider.
-                        LogHelper.log(String.Format("Adding Plugin {0} Version={1}", providerFactory.Metadata.Name, providerFactory.Metadata.Version));
+                        LogHelper.log(String.Format("Adding Plugin {0} Version={1}", providerFactory.Metadata.Name, providerFactory.Metadata.Version), LogLevel.INFO);
                         newProviderMap.Add(providerFactory.Metadata.Name, providerFactory);
                     }
                 }
@@ -198,7 +198,7 @@ namespace Sollavo.TalvelixApiCommon.Plugin
             }
             catch(Exception ex)
             {
-                LogHelper.log(String.Format("Exception registering data providers - {0}", ex.ToString()), LogLevel.Error);
+                LogHelper.log(String.Format("Exception registering data providers - {0}", ex.ToString()), LogLevel.EXCEPTION);
             }
         }
     }

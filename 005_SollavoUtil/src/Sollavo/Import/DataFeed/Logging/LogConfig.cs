@@ -95,7 +95,7 @@ namespace Sollavo.Import.DataFeed.Logging
         /// as a static method before using the singleton getInstance()
         /// </summary>
         /// <param name="dirName">Local directory path where config file is located</param>
-        public LogConfig( string dirName ) : base( dirName, "log_config.xml", benign:false, useInstalledDirectory:true )
+        public LogConfig( string dirName ) : base( dirName, "log_config.xml" )
         {
         }
 
