@@ -1,0 +1,43 @@
+// Stand-in for starting Excel: opens the host window and loads the COM add-in found among the
+// assemblies beside the program (a public ADXAddinModule class with a ProgId), as Excel loads
+// the registered ones.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using AddinExpress.MSO;
+
+namespace ExcelHost
+{
+    public static class Program
+    {
+        [STAThread]
+        public static void Main()
+        {
+            Application.EnableVisualStyles();
+            HostWindow window = new HostWindow();
+            Type addin = FindAddin(AppDomain.CurrentDomain.BaseDirectory);
+            if (addin != null)
+            {
+                window.Shown += (s, e) => window.Start((ADXAddinModule)Activator.CreateInstance(addin));
+            }
+            Application.Run(window);
+        }
+
+        public static Type FindAddin(string folder)
+        {
+            foreach (string file in Directory.GetFiles(folder, "*.dll").OrderBy(f => f))
+            {
+                Type[] types;
+                try { types = Assembly.LoadFrom(file).GetExportedTypes(); }
+                catch { continue; }
+                Type addin = types.FirstOrDefault(t => t.IsSubclassOf(typeof(ADXAddinModule)) && !t.IsAbstract
+                    && Attribute.IsDefined(t, typeof(ProgIdAttribute)));
+                if (addin != null) return addin;
+            }
+            return null;
+        }
+    }
+}
