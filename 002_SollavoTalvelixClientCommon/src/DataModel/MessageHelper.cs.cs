@@ -48,6 +48,13 @@ namespace Sollavo.TalvelixClientCommon.DataModel
             NewVersionModification = 4,  // Hidden option only available to modify non-public user's config file
             Offline = 5,
             Online = 6,
+            UpgradeAvailable = 7,
+            // The RTD server's names for the messages above; they share their numbers.
+            ExcelRtdLoginSuccess = LoginSuccess,
+            ExcelRtdLoggedIntoServer = CurrentlyLoggedIn,
+            ExcelRtdLogoutSuccess = LogoutSuccess,
+            ExcelRtdDisconnected = Offline,
+            ExcelRtdConnected = Online,
         }
         #endregion
 
