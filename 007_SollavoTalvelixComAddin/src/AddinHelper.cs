@@ -1,7 +1,7 @@
 using AddinExpress.MSO;
-using Excel;
+using Microsoft.Office.Interop.Excel;
 using NSpring.Logging;
-using Office;
+using Microsoft.Office.Core;
 using Sollavo;
 using Sollavo.TalvelixApiCommon;
 using Sollavo.TalvelixApiCommon.DataModel;

@@ -88,6 +88,7 @@ namespace ExcelHost
             App.Hwnd = Handle.ToInt32();
             App.Visible = true;
             addin.OnConnection(App);
+            Controls.SetChildIndex(MainMenuStrip, Controls.Count - 1);
             addin.OnStartupComplete();
             Repaint();
         }

@@ -1845,7 +1845,7 @@ namespace Sollavo.TalvelixComAddin.Controls
             this.tvFields.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.tvFields.ApplicableType = Sollavo.TalvelixApiCommon.InstrumentType.Any;
+            this.tvFields.ApplicableType = InstrumentType.Any;
             this.tvFields.BackColor = System.Drawing.Color.Transparent;
             this.tvFields.Location = new System.Drawing.Point(59, 3);
             this.tvFields.Name = "tvFields";

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using Sollavo.TalvelixComAddin.Controls;
 using Sollavo.TalvelixApiCommon.DataModel;
-using Sollavo.TalvelixApiCommon.DependentFormulae;
 
 namespace Sollavo.TalvelixComAddin.Forms
 {

@@ -183,9 +183,9 @@ namespace Sollavo.TalvelixComAddin.Forms
 
                     Image image = null;
                     if (key.StartsWith(TOP_BY, StringComparison.InvariantCultureIgnoreCase))
-                        image = global::Sollavo.TalvelixComAddin.Properties.Resources.up;
+                        image = global::Sollavo.TalvelixComAddin.Resources.up;
                     else if (key.StartsWith(BOTTOM_BY, StringComparison.InvariantCultureIgnoreCase))
-                        image = global::Sollavo.TalvelixComAddin.Properties.Resources.down;
+                        image = global::Sollavo.TalvelixComAddin.Resources.down;
 
                     img = new ImageComboItem();
                     MarginDisplayItem marginItem = new MarginDisplayItem(value);

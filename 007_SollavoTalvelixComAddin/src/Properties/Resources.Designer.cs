@@ -1,4 +1,4 @@
-namespace Sollavo.TalvelixComAddin.Properties {
+namespace Sollavo.TalvelixComAddin {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
