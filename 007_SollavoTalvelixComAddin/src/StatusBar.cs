@@ -18,9 +18,9 @@ namespace Sollavo.TalvelixComAddin
     {
         private readonly PictureBox m_icon = new PictureBox { Dock = DockStyle.Left, Width = 22, SizeMode = PictureBoxSizeMode.CenterImage };
         private readonly Label m_text = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft, AutoEllipsis = true };
-        private readonly LinkLabel m_login = new LinkLabel { Dock = DockStyle.Right, Width = 60, TextAlign = ContentAlignment.MiddleCenter };
-        private readonly LinkLabel m_refresh = new LinkLabel { Dock = DockStyle.Right, Width = 60, TextAlign = ContentAlignment.MiddleCenter, Text = "Refresh" };
-        private readonly LinkLabel m_email = new LinkLabel { Dock = DockStyle.Right, Width = 90, TextAlign = ContentAlignment.MiddleCenter, Text = "Email support" };
+        private readonly Button m_login = LinkButton(60, null);
+        private readonly Button m_refresh = LinkButton(60, "Refresh");
+        private readonly Button m_email = LinkButton(90, "Email support");
         private readonly Timer m_timer = new Timer { Interval = 2000 };
         private Action m_actionOnLogin;
         private bool m_loggedIn;
@@ -35,9 +35,9 @@ namespace Sollavo.TalvelixComAddin
             Controls.Add(m_email);
             Controls.Add(m_refresh);
             Controls.Add(m_login);
-            m_login.LinkClicked += (s, e) => OnLoginClicked();
-            m_refresh.LinkClicked += (s, e) => AddinHelper.Refresh();
-            m_email.LinkClicked += (s, e) =>
+            m_login.Click += (s, e) => OnLoginClicked();
+            m_refresh.Click += (s, e) => AddinHelper.Refresh();
+            m_email.Click += (s, e) =>
             {
                 using (EmailForm form = new EmailForm(EmailReason.Support, DataModel.UserStatus.CurrentStatus()))
                 {
@@ -45,6 +45,13 @@ namespace Sollavo.TalvelixComAddin
                 }
             };
             m_timer.Tick += (s, e) => CheckStatus();
+        }
+
+        private static Button LinkButton(int width, string text)
+        {
+            Button button = new Button { Dock = DockStyle.Right, Width = width, Text = text, FlatStyle = FlatStyle.Flat, ForeColor = Color.Blue, Cursor = Cursors.Hand };
+            button.FlatAppearance.BorderSize = 0;
+            return button;
         }
 
         /// <summary>What to do after the user has logged in from here.</summary>
