@@ -5,7 +5,6 @@ using System.Text;
 using NSpring.Logging;
 
 using SpreadsheetGear;
-using SpreadsheetGear.Charts;
 
 
 namespace Sollavo.Util.Export
