@@ -339,7 +339,7 @@ namespace Sollavo.Util.BaseTypes
             }
             DateTime begin = r1.From;
             // r2 cuts the front of r1, so the result starts the day after r2 ends.
-            if (r2.From == r1.From)
+            if (r2.From <= r1.From)
             {
                 if (r2.To < DateTime.MaxValue)
                 {
