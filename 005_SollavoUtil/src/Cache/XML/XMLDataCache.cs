@@ -411,11 +411,10 @@ namespace Sollavo.Util.Cache.XML
                                 }
                             }
 
-                            // Clear the cache if data is never refreshed.. otherwise it will eventually grow
+                            // Remove the expired items if data is never refreshed.. otherwise it will eventually grow
                             if ( keysToExpire.Count > 0 )
                             {
                                 LogHelper.log( string.Format("Removing {0} {1} items from cache", keysToExpire.Count, key), LogLevel.INFO );
-                                sourceCache.Clear();
                             }
 
                             foreach( CacheKey keyToExpire in keysToExpire )

@@ -99,7 +99,7 @@ namespace Sollavo.Util.Cache.XML
       // both directions.
       foreach (string key in other.m_variableMap.Keys)
       {
-        if (!other.m_variableMap.ContainsKey(key))
+        if (!m_variableMap.ContainsKey(key))
         {
           return false;
         }

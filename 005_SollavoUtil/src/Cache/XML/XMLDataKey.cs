@@ -176,7 +176,7 @@ namespace Sollavo.Util.Cache.XML
 
       foreach (string key in other.m_keyValueMap.Keys)
       {
-        if (!other.m_keyValueMap.ContainsKey(key))
+        if (!m_keyValueMap.ContainsKey(key))
         {
           return false;
         }

@@ -288,7 +288,7 @@ namespace Sollavo.Util.Cache.XML
                     IsMissing(parameters[2]) ? BaseTypes.DateRangePeriod.OneYear :
                     BaseTypes.DateRangePeriod.Parse(new BaseTypes.DateRangePeriod.TimeSpan(Convert.ToInt32(parameters[2]), BaseTypes.DateRangePeriod.Quantum.Days));
 
-                BaseTypes.DateRange range = period.getToDateRange(fromDate);
+                BaseTypes.DateRange range = period.getFromDateRange(fromDate);
                 return range.Contains(currentDate);
             }
 
