@@ -34,6 +34,8 @@ namespace Sollavo.Util.ComplexTypes
             // value.
             set { m_value = value; IsSet = true; }
         }
+        // An unset value is left out, so reading it back does not mark it set.
+        public bool ShouldSerializeBoolValue() { return IsSet; }
 
         public override string ToString()
         {

@@ -33,6 +33,8 @@ namespace Sollavo.Util.ComplexTypes
             get { return m_value; }
             set { m_value = value; IsSet = true; }
         }
+        // An unset value is left out, so reading it back does not mark it set.
+        public bool ShouldSerializeDoubleValue() { return IsSet; }
 
         public override string ToString()
         {

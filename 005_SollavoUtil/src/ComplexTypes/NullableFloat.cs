@@ -34,6 +34,8 @@ namespace Sollavo.Util.ComplexTypes
             // Assigning marks the value set. An unset instance prints as an empty string.
             set { m_value = value; IsSet = true; }
         }
+        // An unset value is left out, so reading it back does not mark it set.
+        public bool ShouldSerializeFloatValue() { return IsSet; }
 
         public override string ToString()
         {

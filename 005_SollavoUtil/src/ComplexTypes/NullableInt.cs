@@ -34,6 +34,8 @@ namespace Sollavo.Util.ComplexTypes
             // Assigning marks it set, even when the value is 0.
             set { m_value = value; IsSet = true; }
         }
+        // An unset value is left out, so reading it back does not mark it set.
+        public bool ShouldSerializeIntValue() { return IsSet; }
 
         public override string ToString()
         {

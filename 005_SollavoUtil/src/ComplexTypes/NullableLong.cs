@@ -33,6 +33,8 @@ namespace Sollavo.Util.ComplexTypes
             // Assigning marks it set. Clearing IsSet later leaves the number stored.
             set { m_value = value; IsSet = true; }
         }
+        // An unset value is left out, so reading it back does not mark it set.
+        public bool ShouldSerializeLongValue() { return IsSet; }
         
         public override string ToString()
         {
