@@ -40,8 +40,9 @@ namespace Sollavo.Util.Scheduling
         }
 
         /// <summary>
-        /// Moves Period months ahead and then shifts to day DayToRun of that month. Example: from
-        /// 15 March with Period 1 and DayToRun 5, the result is 5 April.
+        /// Moves Period months ahead and then shifts to day DayToRun of that month, or to its
+        /// Week-th DayOfWeek. Example: from 15 March with Period 1 and DayToRun 5, the result is
+        /// 5 April.
         /// </summary>
         protected override DateTime getNextDate(DateTime date)
         {
@@ -52,7 +53,19 @@ namespace Sollavo.Util.Scheduling
             }
             else
             {
-                throw new Exception("Not implemented yet");
+                // From the month's first day to its first DayOfWeek, then whole weeks; Last steps
+                // back a week when a fifth one would fall in the next month.
+                int month = next.Month;
+                next = next.AddDays(1 - next.Day);
+                while (next.DayOfWeek != DayOfWeek)
+                {
+                    next = next.AddDays(1);
+                }
+                next = next.AddDays(7 * (Week == WeekIdentifier.Last ? 4 : (int)Week));
+                if (next.Month != month)
+                {
+                    next = next.AddDays(-7);
+                }
             }
             return next;
         }
