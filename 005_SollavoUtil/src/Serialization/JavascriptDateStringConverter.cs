@@ -22,7 +22,9 @@ namespace Sollavo.Util.Serialization {
                 DateTime dateTime = (DateTime)value;
                 if (dateTime.TimeOfDay.TotalSeconds == 0) {
                     string date = dateTime.ToString("MMM dd yyyy");
-                    writer.WriteValue(string.Format("new Date({0})", date));
+                    writer.WriteStartConstructor("Date");
+                    writer.WriteValue(date);
+                    writer.WriteEndConstructor();
                 } else {
                     m_isoDateTimeConverter.WriteJson(writer, value, serializer);
                 }
