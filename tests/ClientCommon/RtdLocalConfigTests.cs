@@ -16,7 +16,7 @@ namespace SollavoTalvelix.Tests.ClientCommon
             {
                 Assert.True(RtdLocalConfig.init());
                 Assert.Equal("http://127.0.0.1:8085", RtdLocalConfig.Instance.ApiUrl);
-                Assert.Equal("1.0", RtdLocalConfig.Instance.ApiVersion.ToString());
+                Assert.Equal("4.2", RtdLocalConfig.Instance.ApiVersion.ToString());
                 Assert.False(RtdLocalConfig.Instance.IsIntegrationMode);
 
                 RtdLocalConfig.Instance.ApiUrl = "http://localhost:9999";
