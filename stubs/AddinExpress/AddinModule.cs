@@ -132,14 +132,18 @@ namespace AddinExpress.MSO
             }
         }
 
-        /// <summary>Excel unloads the add-in: AddinFinalize is raised and the components let go
-        /// of the host.</summary>
+        /// <summary>Excel unloads the add-in: AddinFinalize is raised, the components let go of
+        /// the host and the task panes are closed.</summary>
         public void OnDisconnection()
         {
             if (AddinFinalize != null) AddinFinalize(this, EventArgs.Empty);
             foreach (ADXExcelAppEvents events in Components<ADXExcelAppEvents>())
             {
                 events.Disconnect();
+            }
+            foreach (AddinExpress.XL.ADXExcelTaskPanesManager manager in Components<AddinExpress.XL.ADXExcelTaskPanesManager>())
+            {
+                manager.Close();
             }
             HostApplication = null;
         }

@@ -37,6 +37,15 @@ namespace AddinExpress.XL
         {
             foreach (ADXExcelTaskPanesCollectionItem item in Items) item.Open(host, assembly);
         }
+
+        internal void Close()
+        {
+            foreach (ADXExcelTaskPanesCollectionItem item in Items)
+            {
+                foreach (ADXExcelTaskPane pane in item.TaskPaneInstances) pane.Close();
+                item.TaskPaneInstances.Clear();
+            }
+        }
     }
 
     public class ADXExcelTaskPanesCollectionItem : Component

@@ -329,6 +329,7 @@ namespace Sollavo.TalvelixComAddin.Controls
         private void ActionPane_FormClosing(object sender, FormClosingEventArgs e)
         {
             pnlStatus.StatusChanged -= pnlStatus_StatusChanged;
+            Application.Idle -= this.Application_Idle;
         }
 
         private void txtSearchValue_KeyDown(object sender, KeyEventArgs e)
