@@ -19,17 +19,18 @@ static class Msiexec
         }
 
         string log = Path.Combine(Path.GetTempPath(), "msiexec.log");
+        // Several uninstalls may be started at once. Mono does not share-lock files between
+        // processes, so a lock file made with CreateNew (atomic) keeps each append alone.
+        string lockFile = log + ".lock";
         for (int attempt = 0; ; attempt++)
         {
             try
             {
-                // Several uninstalls may be started at once; each appends its line alone.
-                using (var stream = new FileStream(log, FileMode.Append, FileAccess.Write, FileShare.None))
-                using (var writer = new StreamWriter(stream))
-                    writer.WriteLine("uninstall " + args[1]);
+                using (new FileStream(lockFile, FileMode.CreateNew, FileAccess.Write, FileShare.None, 1, FileOptions.DeleteOnClose))
+                    File.AppendAllText(log, "uninstall " + args[1] + Environment.NewLine);
                 return 0;
             }
-            catch (IOException) when (attempt < 50)
+            catch (IOException) when (attempt < 250)
             {
                 Thread.Sleep(20);
             }
