@@ -23,7 +23,7 @@ namespace Sollavo.TalvelixRtdServer
     [
         ComVisible(true),
         Guid("5D861C57-D326-441E-9D97-4DCE88B6A175"),
-        ProgId("TelriRo"),
+        ProgId("GARRALINCalderaRtdServer"),
     ]
     public class RtdServer : IRtdServer
     {
@@ -331,9 +331,8 @@ namespace Sollavo.TalvelixRtdServer
             {
                 Topic topic = new Topic(TopicID, strings);
 
-                // The requested field is read from index 2, but the only length check here is for
-                // at least 2 strings.
-                if (strings.Length >= 2)
+                // The requested field is read from index 2, so at least 3 strings are needed.
+                if (strings.Length >= 3)
                 {
                     systemInfo = getSystemInfoResult(topic);
                 }
@@ -1015,7 +1014,7 @@ namespace Sollavo.TalvelixRtdServer
             Query queryResult = null;
             TopicList resolvedTopics = new TopicList();
 
-            queryRequest.Type = isRefresh ? QueryType.REFRESH : QueryType.GET;
+            queryRequest.Type = isRefresh ? QueryType.Refresh : QueryType.Data;
 
             RtdLogging.LogMessage(Logger, Level.Info, "QUERY:  [{0}] {3} items, [{1}|{2}])",
                 queryRequest.ID,
