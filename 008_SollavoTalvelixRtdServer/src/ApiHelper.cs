@@ -200,8 +200,9 @@ namespace Sollavo.TalvelixRtdServer
 					m_loginFactory.Login(CalderaApplication.Excel, xlWindowHandle);
 				}
 
-				initialiseLogging();
 				initialiseConfigs();
+				// Logging follows the RtdConfig just read.
+				initialiseLogging();
 				IsReconnected = false; 
 				
 				SharedData.HouseKeep();

@@ -222,7 +222,10 @@ namespace Sollavo.ApiServer
                     return findUser(requireSession(c).AuthName).Elements("Emulates").Select(e => e.Value).ToList();
                 case "canEmulateFromCurrentLocation":
                     type = typeof(bool);
-                    return canEmulateFromHere(c, findUser(requireSession(c).AuthName));
+                    // Asked before login as well (the login dialog offers emulation by it): then
+                    // whether any user may emulate from the caller's address.
+                    return c.Session != null ? canEmulateFromHere(c, findUser(c.Session.AuthName))
+                        : m_data.Element("Users").Elements("User").Any(user => canEmulateFromHere(c, user));
                 case "getData":
                     type = typeof(Query);
                     return getData(c, param<Query>(c, "query"));

@@ -16,18 +16,25 @@ namespace SollavoTalvelix.Tests.Api
 
         public string Url { get; private set; }
 
-        public ApiServerFixture()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+        public int Port { get; private set; }
 
-            var binDir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            var root = binDir;
-            while (!File.Exists(Path.Combine(root.FullName, "SollavoTalvelix.slnx")))
-                root = root.Parent;
-            string exe = Path.Combine(root.FullName, "stubs", "ApiServer", "bin", binDir.Parent.Name, "net48", "ApiServer.exe");
+        public ApiServerFixture() : this(null, 0)
+        {
+        }
+
+        /// <summary>The stand-in run from serverDir (a copy with data of its own; null for the
+        /// built one) on port (0 for a free one).</summary>
+        internal ApiServerFixture(string serverDir, int port)
+        {
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Port = port;
+            string exe = Path.Combine(serverDir ?? BuiltServerDirectory, "ApiServer.exe");
             bool mono = Type.GetType("Mono.Runtime") != null;
             m_server = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "--port " + port)
             {
@@ -38,6 +45,18 @@ namespace SollavoTalvelix.Tests.Api
             if (!started.Wait(TimeSpan.FromSeconds(60)) || started.Result == null)
                 throw new InvalidOperationException("The API server stand-in did not start: " + exe);
             Url = "http://127.0.0.1:" + port;
+        }
+
+        internal static string BuiltServerDirectory
+        {
+            get
+            {
+                var binDir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+                var root = binDir;
+                while (!File.Exists(Path.Combine(root.FullName, "SollavoTalvelix.slnx")))
+                    root = root.Parent;
+                return Path.Combine(root.FullName, "stubs", "ApiServer", "bin", binDir.Parent.Name, "net48");
+            }
         }
 
         public ApiClient NewClient(string apiVersion = "4.2")
