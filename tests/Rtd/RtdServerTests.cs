@@ -204,8 +204,9 @@ namespace SollavoTalvelix.Tests.Rtd
             string file = new DirectoryInfo(dir).GetFiles("ApplicationLog_RtdServer_*.txt").OrderBy(f => f.LastWriteTime).Last().FullName;
             using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
+                DateTime time;
                 return reader.ReadToEnd().Split('\n')
-                    .Where(line => line.Length > 23 && DateTime.Parse(line.Substring(0, 23)) >= start.AddSeconds(-1)).ToList();
+                    .Where(line => line.Length > 23 && DateTime.TryParse(line.Substring(0, 23), out time) && time >= start.AddSeconds(-1)).ToList();
             }
         }
     }
