@@ -107,7 +107,7 @@ namespace SollavoTalvelix.Tests.Rtd
                 Application excel = newExcel();
                 Assert.Equal("analyst", rtd(excel, "SysInfo", "", "UserName"));
                 excel.Quit();
-                Assert.Equal(new[] { "Credentials: ObreNex Toolkit" }, dialogs.Messages);
+                Assert.Equal(new[] { "Credentials: GARRALIN Caldera Toolkit" }, dialogs.Messages);
                 Assert.Equal("analyst", new RegistryHelper().UserName);
 
                 excel = newExcel();
@@ -139,8 +139,8 @@ namespace SollavoTalvelix.Tests.Rtd
 
                     string[] messages = dialogs.Messages;
                     Assert.Equal(3, messages.Length);   // no login dialog
-                    Assert.Contains("You must update to the latest version to use the ObreNex Toolkit.", messages[0]);
-                    Assert.Equal("Are you sure you do not want to install the ObreNex Toolkit?", messages[1]);
+                    Assert.Contains("You must update to the latest version to use the GARRALIN Caldera Toolkit.", messages[0]);
+                    Assert.Equal("Are you sure you do not want to install the GARRALIN Caldera Toolkit?", messages[1]);
                     Assert.StartsWith("You are now in offline mode and will be unable to use", messages[2]);
                 }
             }
@@ -200,13 +200,13 @@ namespace SollavoTalvelix.Tests.Rtd
         /// <summary>The RTD server's log lines written since the time given.</summary>
         static IEnumerable<string> logSince(DateTime start)
         {
-            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ObreNex Toolkit");
+            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit");
             string file = new DirectoryInfo(dir).GetFiles("ApplicationLog_RtdServer_*.txt").OrderBy(f => f.LastWriteTime).Last().FullName;
             using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 DateTime time;
                 return reader.ReadToEnd().Split('\n')
-                    .Where(line => line.Length > 23 && DateTime.TryParse(line.Substring(0, 23), out time) && time >= start.AddSeconds(-1)).ToList();
+                    .Where(line => line.Length > 23 && DateTime.TryParse(line.Substring(0, 23), out time) && time >= start.AddMilliseconds(-1)).ToList();
             }
         }
     }

@@ -49,9 +49,9 @@ namespace Sollavo.TalvelixComAddin.Wrappers
 
             #region Fields
 
-            private static System.Reflection.BindingFlags m_bindingFlags = System.Reflection.BindingFlags.Instance |
+            private static System.Reflection.BindingFlags m_bindingFlags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public |
                                                                     System.Reflection.BindingFlags.InvokeMethod;
-            private static System.Globalization.CultureInfo m_cultureUS;
+            private static System.Globalization.CultureInfo m_cultureUS = new System.Globalization.CultureInfo("en-US");
             private static System.Type m_worksheetFunctionType;
             private static Sollavo.TalvelixClientCommon.RtdLogging m_logging;
 
