@@ -80,11 +80,11 @@ namespace Sollavo.Util.Logging
         {
             if (_event.Category == null)
             {
-                string x = defaultCategory;
+                Debug.WriteLine(eventFormatter.Format(_event), defaultCategory);
             }
             else
             {
-                string x = _event.Category;
+                Debug.WriteLine(eventFormatter.Format(_event), _event.Category);
             }
         }
 
@@ -103,16 +103,17 @@ namespace Sollavo.Util.Logging
             {
                 for (Int32 i = 0; i < length; i++)
                 {
-                    string x = events[i].Category;
+                    Debug.WriteLine(eventFormatter.Format(events[i]), events[i].Category);
                 }
             }
             else
             {
                 for (Int32 i = 0; i < length; i++)
                 {
-                    string x = events[i].Category;
+                    Debug.WriteLine(eventFormatter.Format(events[i]), events[i].Category ?? defaultCategory);
                 }
             }
+            Debug.Flush();
         }
     }
 }
