@@ -74,7 +74,7 @@ namespace Sollavo.Util.Export
 					if (m_includeHeaderLine)
 					{
 						if (!firstProp)
-							writer.Write("\t");
+							writer.Write(m_separator);
 
 						writer.Write(propName);
 						firstProp = false;
@@ -91,7 +91,7 @@ namespace Sollavo.Util.Export
 				writer.WriteLine();
 			}
 		
-			// All the list items.  For each item, we'll write a list of tab separated
+			// All the list items.  For each item, we'll write a list of m_separator separated
 			// property values, as defined by the list of properties we added to the
 			// SeparatedFileExporter earlier.
 			//
@@ -105,9 +105,9 @@ namespace Sollavo.Util.Export
 				{
 					object val = prop.GetValue(itemInstance, null);
 					if (!firstProp)
-						writer.Write("\t");
+						writer.Write(m_separator);
 
-					// A null value leaves an empty field, but its tab is still written, so the
+					// A null value leaves an empty field, but its separator is still written, so the
 					// columns stay aligned.
 					if (val != null)
 					{
