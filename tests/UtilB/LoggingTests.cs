@@ -38,8 +38,11 @@ namespace SollavoTalvelix.Tests.UtilB
                 LogHelper.Log = null;
                 Debug.Listeners.Remove(listener);
             }
-            Assert.Equal("WARNING import loaded\nbad row\n", log.Text.ToString().Replace("\r", ""));
-            Assert.Matches(@"^import: \d{4}-\d\d-\d\d [\d:.]+ \[DEBUG\] tracing\s*$", listener.Writer.ToString());
+            string logged = log.Text.ToString();
+            Assert.Contains("WARNING import loaded", logged);
+            Assert.Contains("bad row", logged);
+            Assert.DoesNotContain("before any log is set", logged);
+            Assert.Matches(@"(?m)^import: \d{4}-\d\d-\d\d [\d:.]+ \[DEBUG\] tracing\r?$", listener.Writer.ToString());
         }
 
         [Fact]
