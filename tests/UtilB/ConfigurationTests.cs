@@ -5,10 +5,12 @@ using Sollavo.Import.DataFeed.Logging;
 using Sollavo.Util.Application;
 using Sollavo.Util.Configuration;
 using Sollavo.Util.Configuration.DataModel;
+using Sollavo.Util.Logging;
 using Xunit;
 
 namespace SollavoTalvelix.Tests.UtilB
 {
+    [Collection("LogHelper")]
     public class ConfigurationTests : IDisposable
     {
         readonly string m_dir = Path.Combine(Path.GetTempPath(), "sollavo-config-" + Guid.NewGuid().ToString("N"));
@@ -95,9 +97,20 @@ namespace SollavoTalvelix.Tests.UtilB
 
             write("EnvironmentIdentificationConfig.xml", "<EnvironmentIdentificationConfig><EnvironmentConfigPathSystemVariable>SOLLAVO_ENV_CONFIG</EnvironmentConfigPathSystemVariable>" +
                 "<EnvironmentNamespace>prod.eu</EnvironmentNamespace></EnvironmentIdentificationConfig>");
-            // Found two levels up; the path of the environment config is then read from the
-            // machine-level variable, which Mono has only on Windows.
-            var noMachineVariable = Assert.Throws<EnvironmentConfigException>(() => EnvironmentConfigHelper.InitialiseEnvironmentConfig(m_dir, app));
+            // Found two levels up and logged; the path of the environment config is then read
+            // from the machine-level variable, which Mono has only on Windows.
+            var log = new ListLog();
+            LogHelper.Log = log;
+            Exception noMachineVariable;
+            try
+            {
+                noMachineVariable = Assert.Throws<EnvironmentConfigException>(() => EnvironmentConfigHelper.InitialiseEnvironmentConfig(m_dir, app));
+            }
+            finally
+            {
+                LogHelper.Log = null;
+            }
+            Assert.Contains("SystemVariable: SOLLAVO_ENV_CONFIG", log.Text.ToString());
             Assert.Contains("'prod.eu'", noMachineVariable.Message);
             Assert.Equal("Missing system variable 'SOLLAVO_ENV_CONFIG'", noMachineVariable.InnerException.Message);
         }

@@ -7,18 +7,20 @@ using Xunit;
 
 namespace SollavoTalvelix.Tests.UtilB
 {
+    /// <summary>An IBaseLog that keeps what it is given.</summary>
+    class ListLog : IBaseLog
+    {
+        public readonly StringWriter Text = new StringWriter();
+        public void open() { }
+        public void close() { }
+        public void log(string message, string category, LogLevel level) { Text.WriteLine(level + " " + category + " " + message); }
+        public void log(string message, LogLevel level) { Text.WriteLine(level + " " + message); }
+        public void log(Exception e) { Text.WriteLine(e.Message); }
+    }
+
+    [Collection("LogHelper")]
     public class LoggingTests
     {
-        class ListLog : IBaseLog
-        {
-            public readonly StringWriter Text = new StringWriter();
-            public void open() { }
-            public void close() { }
-            public void log(string message, string category, LogLevel level) { Text.WriteLine(level + " " + category + " " + message); }
-            public void log(string message, LogLevel level) { Text.WriteLine(level + " " + message); }
-            public void log(Exception e) { Text.WriteLine(e.Message); }
-        }
-
         [Fact]
         public void LogHelperForwardsToItsLogAndDebugLogger()
         {

@@ -53,6 +53,7 @@ namespace Sollavo.Util.Configuration
 
         public static void LogConfigurationInfo(string info)
         {
+            Sollavo.Util.Logging.LogHelper.log(info, Sollavo.Util.Logging.LogLevel.INFO);
         }
 
         /// <summary>
