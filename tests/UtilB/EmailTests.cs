@@ -11,6 +11,7 @@ using Xunit;
 
 namespace SollavoTalvelix.Tests.UtilB
 {
+    [Collection("SMTP port 25")]
     public class EmailTests
     {
         /// <summary>
@@ -24,7 +25,12 @@ namespace SollavoTalvelix.Tests.UtilB
 
             public SmtpSink()
             {
-                m_listener.Start();
+                // Another test (or process) may hold the port for a moment: wait for it.
+                for (int attempt = 0; ; attempt++)
+                {
+                    try { m_listener.Start(); break; }
+                    catch (SocketException) when (attempt < 100) { Thread.Sleep(200); }
+                }
                 new Thread(() =>
                 {
                     try

@@ -87,6 +87,7 @@ namespace SollavoTalvelix.Tests.UtilB
         }
     }
 
+    [Collection("Aborts, app domains and windows")]
     public class HttpCompressionTests
     {
         const string WebConfig = @"<configuration>
@@ -141,54 +142,51 @@ namespace SollavoTalvelix.Tests.UtilB
         [Fact]
         public void ModuleCompressesPagesAndPagesKeepTheSignInModeCookie()
         {
-            string site = Path.Combine(Path.GetTempPath(), "sollavo-site-" + Guid.NewGuid().ToString("N"));
+            // One folder per test build, emptied here rather than after the test: deleting it
+            // under the running application makes ASP.NET unload its domain, which Mono may
+            // crash on while other tests still run.
+            string site = Path.Combine(Path.GetTempPath(), "sollavo-site-" + AppDomain.CurrentDomain.BaseDirectory.GetHashCode().ToString("x"));
+            if (Directory.Exists(site)) Directory.Delete(site, true);
             Directory.CreateDirectory(Path.Combine(site, "bin"));
             File.WriteAllText(Path.Combine(site, "web.config"), WebConfig);
             foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
                 File.Copy(dll, Path.Combine(site, "bin", Path.GetFileName(dll)));
-            try
+            var host = (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", site);
+            string url;
+            using (Serve(host, out url))
             {
-                var host = (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", site);
-                string url;
-                using (Serve(host, out url))
+                using (var response = get(url + "echo.aspx", "gzip, deflate"))
                 {
-                    using (var response = get(url + "echo.aspx", "gzip, deflate"))
-                    {
-                        Assert.Equal("deflate", response.Headers["Content-Encoding"]);
-                        Assert.StartsWith("mode=WELMEDEX_AS;body=;xxx", read(new DeflateStream(response.GetResponseStream(), CompressionMode.Decompress)));
-                    }
-                    using (var response = get(url + "echo.aspx?set=USER_XS", "gzip"))
-                    {
-                        Assert.Equal("gzip", response.Headers["Content-Encoding"]);
-                        Assert.StartsWith("AuthenticationMode=USER_XS", response.Headers["Set-Cookie"]);
-                        read(new GZipStream(response.GetResponseStream(), CompressionMode.Decompress));
-                    }
-                    using (var response = get(url + "plain.aspx", "gzip", "AuthenticationMode=IDENTITY_SERVER"))
-                    {
-                        Assert.Null(response.Headers["Content-Encoding"]);
-                        Assert.StartsWith("mode=IDENTITY_SERVER;", read(response.GetResponseStream()));
-                    }
-                    using (var response = get(url + "echo.aspx", null))
-                    {
-                        Assert.Null(response.Headers["Content-Encoding"]);
-                    }
-
-                    // A gzip-compressed request body is unpacked before the page reads it, and the
-                    // library's own client reads the compressed answer.
-                    var request = (HttpWebRequest)WebRequest.Create(url + "echo.aspx");
-                    request.Method = "POST";
-                    request.Headers["Accept-Encoding"] = "gzip, deflate";
-                    request.Headers["Content-Encoding"] = "gzip";
-                    var client = new HttpWebRequestCompressed(request);
-                    using (var body = new GZipStream(client.GetRequestStream(), CompressionMode.Compress))
-                        body.Write(Encoding.ASCII.GetBytes("<getData/>"), 0, 10);
-                    using (var response = client.GetResponse())
-                        Assert.StartsWith("mode=WELMEDEX_AS;body=<getData/>;xxx", read(response.GetResponseStream()));
+                    Assert.Equal("deflate", response.Headers["Content-Encoding"]);
+                    Assert.StartsWith("mode=WELMEDEX_AS;body=;xxx", read(new DeflateStream(response.GetResponseStream(), CompressionMode.Decompress)));
                 }
-            }
-            finally
-            {
-                try { Directory.Delete(site, true); } catch (IOException) { }
+                using (var response = get(url + "echo.aspx?set=USER_XS", "gzip"))
+                {
+                    Assert.Equal("gzip", response.Headers["Content-Encoding"]);
+                    Assert.StartsWith("AuthenticationMode=USER_XS", response.Headers["Set-Cookie"]);
+                    read(new GZipStream(response.GetResponseStream(), CompressionMode.Decompress));
+                }
+                using (var response = get(url + "plain.aspx", "gzip", "AuthenticationMode=IDENTITY_SERVER"))
+                {
+                    Assert.Null(response.Headers["Content-Encoding"]);
+                    Assert.StartsWith("mode=IDENTITY_SERVER;", read(response.GetResponseStream()));
+                }
+                using (var response = get(url + "echo.aspx", null))
+                {
+                    Assert.Null(response.Headers["Content-Encoding"]);
+                }
+
+                // A gzip-compressed request body is unpacked before the page reads it, and the
+                // library's own client reads the compressed answer.
+                var request = (HttpWebRequest)WebRequest.Create(url + "echo.aspx");
+                request.Method = "POST";
+                request.Headers["Accept-Encoding"] = "gzip, deflate";
+                request.Headers["Content-Encoding"] = "gzip";
+                var client = new HttpWebRequestCompressed(request);
+                using (var body = new GZipStream(client.GetRequestStream(), CompressionMode.Compress))
+                    body.Write(Encoding.ASCII.GetBytes("<getData/>"), 0, 10);
+                using (var response = client.GetResponse())
+                    Assert.StartsWith("mode=WELMEDEX_AS;body=<getData/>;xxx", read(response.GetResponseStream()));
             }
         }
 

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace SollavoTalvelix.Tests.UtilB
 {
+    [Collection("Aborts, app domains and windows")]
     public class ProgressTests
     {
         [Fact]

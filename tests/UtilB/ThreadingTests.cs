@@ -9,6 +9,7 @@ using ThreadPool = Sollavo.Util.Threading.ThreadPool;
 
 namespace SollavoTalvelix.Tests.UtilB
 {
+    [Collection("Aborts, app domains and windows")]
     public class ThreadingTests
     {
         class CountingItem : IWorkItem
@@ -51,23 +52,32 @@ namespace SollavoTalvelix.Tests.UtilB
         class RecordingMonitor : BaseMonitor
         {
             public readonly List<bool> Seen = new List<bool>();
-            public readonly CountdownEvent Checks = new CountdownEvent(3);
+            public readonly ManualResetEventSlim ThirdCheckRunning = new ManualResetEventSlim();
+            public bool ThirdCheckAborted;
             public RecordingMonitor() { m_refreshTimer = new Timer(onCheckForChanges); }
             protected override void checkForUpdates(bool firstTime)
             {
-                lock (Seen) Seen.Add(firstTime);
-                if (!Checks.IsSet) Checks.Signal();
-                throw new IOException("a failing check must not stop the monitor");
+                int count;
+                lock (Seen) { Seen.Add(firstTime); count = Seen.Count; }
+                if (count == 2) throw new IOException("a failing check must not stop the monitor");
+                if (count != 3) return;
+                ThirdCheckRunning.Set();
+                try { Thread.Sleep(10000); }
+                catch (ThreadAbortException) { ThirdCheckAborted = true; }
             }
         }
 
         [Fact]
-        public void MonitorChecksAtOnceThenEveryPeriod()
+        public void MonitorChecksAtOnceThenEveryPeriodAndStopAbortsACheck()
         {
-            var monitor = new RecordingMonitor { TimerPeriod = TimeSpan.FromMilliseconds(50) };
+            var monitor = new RecordingMonitor { TimerPeriod = TimeSpan.FromMilliseconds(300) };
             monitor.start();
-            Assert.True(monitor.Checks.Wait(5000));
+            Assert.True(monitor.ThirdCheckRunning.Wait(5000));
             monitor.stop();
+            // A timer callback already waiting for the monitor when stop ran still runs and
+            // rearms the timer; disabled, it checks nothing.
+            monitor.IsEnabled = false;
+            Assert.True(monitor.ThirdCheckAborted);
             lock (monitor.Seen) Assert.Equal(new[] { true, false, false }, monitor.Seen.GetRange(0, 3));
         }
 
