@@ -21,6 +21,8 @@ namespace SollavoTalvelix.Tests.ComAddin
         public void StartShowsThePaneWhichTheButtonsToggleAndExitSavesThePreferences()
         {
             DateTime started = DateTime.UtcNow.AddSeconds(-1);
+            string saved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit", "Preferences.xml");
+            new Preferences().ApplicationDir = Path.GetDirectoryName(saved);   // other tests move the folder
             HostWindow window = new HostWindow();
             window.Show();
             window.Start(new AddinModule());
@@ -45,7 +47,6 @@ namespace SollavoTalvelix.Tests.ComAddin
             Assert.True(Preferences.getInstance().PaneVisible);
 
             window.Close();
-            string saved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit", "Preferences.xml");
             Assert.True(File.GetLastWriteTimeUtc(saved) >= started);
             Assert.Contains("<PaneVisible>true</PaneVisible>", File.ReadAllText(saved));
         }
