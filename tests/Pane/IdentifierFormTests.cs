@@ -1,0 +1,66 @@
+using System.Windows.Forms;
+using Sollavo.TalvelixApiCommon.DataModel;
+using Sollavo.TalvelixComAddin.Forms;
+using SollavoTalvelix.Tests.Rtd;
+using Xunit;
+
+namespace SollavoTalvelix.Tests.Pane
+{
+    /// <summary>
+    /// The rank identifier forms, opened as the pane would open them: with the rank types of the
+    /// selected field and the identifier in the box; OK gives back the parts of the identifier.
+    /// </summary>
+    [Collection("Rtd")]
+    public class IdentifierFormTests
+    {
+        static RankMaximumSet rankTypes()
+        {
+            var set = new RankMaximumSet();
+            foreach (var rank in new[] { new RankMaximum { RankType = "None", MaximumRanking = 50 },
+                new RankMaximum { RankType = "TopByVolume", MaximumRanking = 10 },
+                new RankMaximum { RankType = "BottomByPrice", MaximumRanking = 30 } })
+                set.Add(rank.RankType, rank);
+            return set;
+        }
+
+        static void pressOk(Form form)
+        {
+            using (new Dialogs())
+                Assert.Equal(DialogResult.OK, form.ShowDialog());
+        }
+
+        [Fact]
+        public void Constituent_form_returns_market_rank_type_and_rank_clamped_to_the_type_maximum()
+        {
+            var form = new ConstituentDataIdentifierForm(rankTypes(), "Market=FTSE100;RankType=TopByVolume;Rank=25");
+            pressOk(form);
+            Assert.Equal("FTSE100", form.Market);
+            Assert.Equal("TopByVolume", form.RankType);
+            Assert.Equal("10", form.Rank);
+            Assert.False(form.MarketIsCellReference);
+        }
+
+        [Fact]
+        public void Margin_form_returns_entity_and_rank_of_a_rank_identifier()
+        {
+            var form = new MarginDataIdentifierForm(rankTypes(), "Entity=F1;RankType=BottomByPrice;Rank=7");
+            pressOk(form);
+            Assert.Equal(MarginFormMode.Rank, form.Mode);
+            Assert.Equal("F1", form.Entity);
+            Assert.Equal("BottomByPrice", form.RankType);
+            Assert.Equal("7", form.Rank);
+        }
+
+        [Fact]
+        public void Account_performance_form_returns_account_and_the_referenced_rank()
+        {
+            var form = new AccountPerformanceIdentifierForm(new System.Collections.Generic.List<string> { "ACCOUNT", "RANKTYPE", "RANK" },
+                "\"Account=ACC-1001;RankType=TopByVolume;Rank=\"&B2", rankTypes());
+            pressOk(form);
+            Assert.Equal("ACC-1001", form.Account);
+            Assert.Equal("TopByVolume", form.RankType);
+            Assert.True(form.RankIsCellReference);
+            Assert.Equal("B2", form.Rank);
+        }
+    }
+}
