@@ -148,9 +148,9 @@ namespace Sollavo.TalvelixComAddin
         {
             get
             {
-                // Strips the file URI prefix from CodeBase to get a local path. This assumes a
-                // local file path rather than a UNC path.
-                var fileInfo = new FileInfo(Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", String.Empty));
+                // The local path of the CodeBase file URI (stripping "file:///" left a relative
+                // path where the path starts with "/").
+                var fileInfo = new FileInfo(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 return fileInfo.Directory.FullName;
                 
             }

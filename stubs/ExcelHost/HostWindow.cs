@@ -17,6 +17,8 @@ namespace ExcelHost
 
         public HostWindow()
         {
+            // Mono's WebBrowser control shows pages through the engine stand-in beside the host.
+            Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
             Text = "Excel";
             Width = 1260;
             Height = 980;

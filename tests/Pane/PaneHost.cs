@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using ExcelHost;
+using Sollavo.TalvelixComAddin;
+using Sollavo.TalvelixComAddin.Controls;
+using Xunit;
+
+namespace SollavoTalvelix.Tests.Pane
+{
+    /// <summary>
+    /// Excel's stand-in window with the add-in started in it (as AddinStartTests starts it), the
+    /// task pane shown, and the pane's own controls reached by their names.
+    /// </summary>
+    sealed class PaneHost : IDisposable
+    {
+        public readonly HostWindow Window = new HostWindow();
+        public readonly ActionPane Pane;
+
+        public PaneHost()
+        {
+            Window.Show();
+            Window.Start(new AddinModule());
+            Pane = Window.Controls.OfType<ActionPane>().Single();
+            Pane.Visible = true;
+            Application.DoEvents();
+        }
+
+        public T Get<T>(string name)
+        {
+            return (T)typeof(ActionPane).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Pane);
+        }
+
+        /// <summary>Lets the window handle its messages until the condition holds.</summary>
+        public static bool Until(Func<bool> condition, int seconds = 20)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            Window.Close();
+            Window.Dispose();
+        }
+
+        /// <summary>Changes addin_config.xml beside the add-in through AddinConfig's own save, and
+        /// puts the shipped file back when disposed.</summary>
+        public sealed class Config : IDisposable
+        {
+            readonly string m_shipped = File.ReadAllText(AddinConfig.GetFileName());
+
+            public Config(Action<AddinConfig> change)
+            {
+                AddinConfig.init();
+                change(AddinConfig.Instance);
+                AddinConfig.saveXmlToFilePreserveFormatting();
+            }
+
+            public void Dispose()
+            {
+                File.WriteAllText(AddinConfig.GetFileName(), m_shipped);
+                AddinConfig.init();
+            }
+        }
+    }
+
+    /// <summary>Serves the given pages on a free 127.0.0.1 port and records the requests.</summary>
+    sealed class PageServer : IDisposable
+    {
+        readonly HttpListener m_listener = new HttpListener();
+        public readonly Dictionary<string, string> Pages = new Dictionary<string, string>();
+        public readonly List<string> Requests = new List<string>();
+        public readonly string Url;
+
+        public PageServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://127.0.0.1:" + port;
+            m_listener.Prefixes.Add(Url + "/");
+            m_listener.Start();
+            new Thread(serve) { IsBackground = true }.Start();
+        }
+
+        void serve()
+        {
+            while (m_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = m_listener.GetContext(); }
+                catch (Exception) { return; }
+                lock (Requests) Requests.Add(context.Request.Url.PathAndQuery);
+                string page;
+                lock (Pages) Pages.TryGetValue(context.Request.Url.AbsolutePath, out page);
+                context.Response.StatusCode = page == null ? 404 : 200;
+                byte[] body = Encoding.UTF8.GetBytes(page ?? "not found");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            m_listener.Close();
+        }
+    }
+}
