@@ -38,6 +38,19 @@ namespace SollavoTalvelix.Tests.Pane
             return (T)typeof(ActionPane).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Pane);
         }
 
+        /// <summary>Presses the status bar's button with this text.</summary>
+        public void StatusButton(string text)
+        {
+            Pane.Controls.OfType<Sollavo.TalvelixComAddin.StatusBar>().Single()
+                .Controls.OfType<Button>().Single(b => b.Text == text).PerformClick();
+            Application.DoEvents();
+        }
+
+        public string[] Tabs
+        {
+            get { return Get<TabControl>("tabControl1").TabPages.Cast<TabPage>().Select(t => t.Text).ToArray(); }
+        }
+
         /// <summary>Lets the window handle its messages until the condition holds.</summary>
         public static bool Until(Func<bool> condition, int seconds = 20)
         {

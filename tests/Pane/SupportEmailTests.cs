@@ -41,8 +41,7 @@ namespace SollavoTalvelix.Tests.Pane
                 return "";
             }))
             {
-                host.Pane.Controls.OfType<Sollavo.TalvelixComAddin.StatusBar>().Single()
-                    .Controls.OfType<Button>().Single(b => b.Text == "Email support").PerformClick();
+                host.StatusButton("Email support");
 
                 Assert.Contains("Please enter a valid email address.", dialogs.Messages);
                 string mail = sink.Mails.Single();

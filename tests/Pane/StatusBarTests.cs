@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Sollavo.TalvelixApiCommon.DataModel;
+using Sollavo.TalvelixRtdServer;
+using Sollavo.TalvelixComAddin;
+using SollavoTalvelix.Tests.ClientCommon;
+using SollavoTalvelix.Tests.Rtd;
+using Xunit;
+
+namespace SollavoTalvelix.Tests.Pane
+{
+    [Collection("Rtd")]
+    public class StatusBarTests
+    {
+        readonly RtdTestServer m_api;
+
+        public StatusBarTests(RtdTestServer api)
+        {
+            m_api = api;
+            PreferencesTests.UseNewPreferencesFolder();
+            var registry = new RegistryHelper();
+            registry.UserName = "analyst";
+            registry.PasswordHash = api.Server.NewClient().validate("analyst", "Harbour-42");
+        }
+
+        /// <summary>
+        /// Logging in from the status bar starts the RTD server, shows the server's splash page,
+        /// lists the permitted methods and adds the Documents tab with the server's templates
+        /// page; Refresh queries the data again; logging out drops the Documents tab and the
+        /// methods, and logging in again brings them back.
+        /// </summary>
+        [Fact]
+        public void Log_in_shows_the_splash_and_documents_refresh_requeries_log_out_drops_them()
+        {
+            string splash = File.ReadAllText(m_api.DataFile("splash_screen_config.xml"));
+            string rtdConfig = File.ReadAllText(m_api.DataFile("rtd_config.xml"));
+            using (var pages = new PageServer())
+            try
+            {
+                pages.Pages["/splash.htm"] = "<html><body>Welcome <a id=\"close\">close</a></body></html>";
+                pages.Pages["/templates/Client_Group_IM_Intraday_Pending_Performance_Public_Rates/ASSETMANAGER/Yes"] = "<html><body><a href=\"/book.xlsx\">Book</a></body></html>";
+                XDocument config = XDocument.Parse(splash);
+                config.Root.Element("DisplaySplashScreen").Value = "true";
+                config.Root.Element("Url").Value = pages.Url + "/splash.htm";
+                config.Root.Element("TimeOut").Value = "1";
+                config.Save(m_api.DataFile("splash_screen_config.xml"));
+                File.WriteAllText(m_api.DataFile("rtd_config.xml"), rtdConfig.Replace("http://127.0.0.1:8085/templates", pages.Url + "/templates"));
+
+                using (var dialogs = new Dialogs())
+                using (var host = new PaneHost())
+                {
+                    var methods = host.Get<ComboBox>("cmbFunctions");
+                    Assert.False(AddinHelper.IsLoggedIn);
+                    Assert.Empty(methods.Items);
+
+                    host.StatusButton("Log in");
+                    Assert.True(AddinHelper.IsLoggedIn);
+                    Assert.Contains("/splash.htm", pages.Requests);
+                    Assert.Equal(new[] { "Account Performance", "Client Data", "Client Variance Data", "Exchange Rates", "Group Data", "IM Data", "Intraday", "Pending", "Public Data" },
+                        methods.Items.Cast<ApiMethodDefinition>().Select(m => m.DisplayName));
+                    Assert.True(PaneHost.Until(() => host.Tabs.Contains("Documents")));
+                    Assert.Contains("<a href=\"/book.xlsx\">", host.Get<WebBrowser>("webTemplates").DocumentText);
+
+                    var cell = ((Microsoft.Office.Interop.Excel.Worksheet)host.Window.App.ActiveSheet).Cells[1, 1];
+                    cell.Formula = "=dxg(\"ALPC\",\"Volume\",\"2024-03-04\")";
+                    Assert.True(PaneHost.Until(() => 610000.0.Equals(cell.Value2)));
+                    DateTime refreshed = DateTime.Now;
+                    host.StatusButton("Refresh");
+                    Assert.True(PaneHost.Until(() => rtdLogSince(refreshed).Any(line => line.EndsWith("BATCH QUERY: 1 topics"))));
+
+                    host.StatusButton("Log out");
+                    Assert.False(AddinHelper.IsLoggedIn);
+                    Assert.DoesNotContain("Documents", host.Tabs);
+                    Assert.Empty(methods.Items);
+
+                    host.StatusButton("Log in");
+                    Assert.Equal(9, methods.Items.Count);
+                }
+            }
+            finally
+            {
+                File.WriteAllText(m_api.DataFile("splash_screen_config.xml"), splash);
+                File.WriteAllText(m_api.DataFile("rtd_config.xml"), rtdConfig);
+            }
+        }
+
+        /// <summary>The RTD server's log lines written since the time given.</summary>
+        static string[] rtdLogSince(DateTime start)
+        {
+            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit");
+            string file = new DirectoryInfo(dir).GetFiles("ApplicationLog_RtdServer_*.txt").OrderBy(f => f.LastWriteTime).Last().FullName;
+            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                DateTime time;
+                return reader.ReadToEnd().Split('\n').Select(line => line.TrimEnd('\r'))
+                    .Where(line => line.Length > 23 && DateTime.TryParse(line.Substring(0, 23), out time) && time >= start.AddMilliseconds(-1)).ToArray();
+            }
+        }
+    }
+}
