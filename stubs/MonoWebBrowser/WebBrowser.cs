@@ -52,19 +52,20 @@ namespace Mono.WebKit
         public bool Forward() { return false; }
         public void Home() { }
         public void Reload() { Reload(ReloadOption.None); }
-        public void Reload(ReloadOption option) { Open((string)m_document["Url"]); }
+        public void Reload(ReloadOption option) { Open((string)m_document["Url"], false); }
         public void Stop() { }
         public void Go(int offset) { }
         public void Go(int offset, bool relative) { }
-        public void Go(string url) { Open(url); }
-        public void Go(string url, LoadFlags flags) { Open(url); }
+        public void Go(string url) { Open(url, true); }
+        public void Go(string url, LoadFlags flags) { Open(url, true); }
 
-        /// <summary>Loads the page unless a Navigating handler cancels; a page that can't be
-        /// fetched shows the error.</summary>
-        private void Open(string url)
+        /// <summary>Loads the page; going to a page (not reloading it) first tells Navigating
+        /// handlers, and the page is not loaded if one cancels. A page that can't be fetched
+        /// shows the error.</summary>
+        private void Open(string url, bool go)
         {
             LoadStartedEventArgs started = new LoadStartedEventArgs(url, "");
-            if (LoadStarted != null) LoadStarted(this, started);
+            if (go && LoadStarted != null) LoadStarted(this, started);
             if (started.Cancel) return;
             string html;
             try

@@ -11,6 +11,9 @@ using System.Windows.Forms;
 using ExcelHost;
 using Sollavo.TalvelixComAddin;
 using Sollavo.TalvelixComAddin.Controls;
+using Sollavo.TalvelixRtdServer;
+using SollavoTalvelix.Tests.ClientCommon;
+using SollavoTalvelix.Tests.Rtd;
 using Xunit;
 
 namespace SollavoTalvelix.Tests.Pane
@@ -26,11 +29,47 @@ namespace SollavoTalvelix.Tests.Pane
 
         public PaneHost()
         {
+            AddinHelper.SharedData = null;   // as in a new Excel process
             Window.Show();
             Window.Start(new AddinModule());
             Pane = Window.Controls.OfType<ActionPane>().Single();
             Pane.Visible = true;
             Application.DoEvents();
+        }
+
+        /// <summary>The pane as a user sees it after logging in from its status bar (the login
+        /// remembered for the RTD server, so no dialog asks for it).</summary>
+        public static PaneHost LoggedIn(RtdTestServer api)
+        {
+            RememberLogin(api);
+            var host = new PaneHost();
+            host.StatusButton("Log in");
+            Assert.True(AddinHelper.IsLoggedIn);
+            return host;
+        }
+
+        /// <summary>New preferences, and analyst's login remembered for the RTD server.</summary>
+        public static void RememberLogin(RtdTestServer api)
+        {
+            PreferencesTests.UseNewPreferencesFolder();
+            var registry = new RegistryHelper();
+            registry.UserName = "analyst";
+            registry.PasswordHash = api.Server.NewClient().validate("analyst", "Harbour-42");
+        }
+
+        /// <summary>Changes a data file of the API stand-in until disposed.</summary>
+        public static IDisposable ChangeData(RtdTestServer api, string name, Func<string, string> change)
+        {
+            string file = api.DataFile(name), shipped = File.ReadAllText(file);
+            File.WriteAllText(file, change(shipped));
+            return new Restore(() => File.WriteAllText(file, shipped));
+        }
+
+        sealed class Restore : IDisposable
+        {
+            readonly Action m_restore;
+            public Restore(Action restore) { m_restore = restore; }
+            public void Dispose() { m_restore(); }
         }
 
         public T Get<T>(string name)
@@ -51,7 +90,8 @@ namespace SollavoTalvelix.Tests.Pane
             get { return Get<TabControl>("tabControl1").TabPages.Cast<TabPage>().Select(t => t.Text).ToArray(); }
         }
 
-        /// <summary>Lets the window handle its messages until the condition holds.</summary>
+        /// <summary>Lets the window handle its messages, and be idle, until the condition holds
+        /// (Mono's DoEvents raises no Idle, as a message loop does).</summary>
         public static bool Until(Func<bool> condition, int seconds = 20)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
@@ -60,6 +100,7 @@ namespace SollavoTalvelix.Tests.Pane
                 if (DateTime.Now > end)
                     return false;
                 Application.DoEvents();
+                Application.RaiseIdle(EventArgs.Empty);
                 Thread.Sleep(50);
             }
             return true;

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Sollavo.TalvelixApiCommon.DataModel;
-using Sollavo.TalvelixRtdServer;
 using Sollavo.TalvelixComAddin;
-using SollavoTalvelix.Tests.ClientCommon;
 using SollavoTalvelix.Tests.Rtd;
 using Xunit;
 
@@ -20,10 +18,6 @@ namespace SollavoTalvelix.Tests.Pane
         public StatusBarTests(RtdTestServer api)
         {
             m_api = api;
-            PreferencesTests.UseNewPreferencesFolder();
-            var registry = new RegistryHelper();
-            registry.UserName = "analyst";
-            registry.PasswordHash = api.Server.NewClient().validate("analyst", "Harbour-42");
         }
 
         /// <summary>
@@ -35,20 +29,21 @@ namespace SollavoTalvelix.Tests.Pane
         [Fact]
         public void Log_in_shows_the_splash_and_documents_refresh_requeries_log_out_drops_them()
         {
-            string splash = File.ReadAllText(m_api.DataFile("splash_screen_config.xml"));
-            string rtdConfig = File.ReadAllText(m_api.DataFile("rtd_config.xml"));
             using (var pages = new PageServer())
-            try
+            using (PaneHost.ChangeData(m_api, "splash_screen_config.xml", text =>
             {
-                pages.Pages["/splash.htm"] = "<html><body>Welcome <a id=\"close\">close</a></body></html>";
-                pages.Pages["/templates/Client_Group_IM_Intraday_Pending_Performance_Public_Rates/ASSETMANAGER/Yes"] = "<html><body><a href=\"/book.xlsx\">Book</a></body></html>";
-                XDocument config = XDocument.Parse(splash);
+                XDocument config = XDocument.Parse(text);
                 config.Root.Element("DisplaySplashScreen").Value = "true";
                 config.Root.Element("Url").Value = pages.Url + "/splash.htm";
                 config.Root.Element("TimeOut").Value = "1";
-                config.Save(m_api.DataFile("splash_screen_config.xml"));
-                File.WriteAllText(m_api.DataFile("rtd_config.xml"), rtdConfig.Replace("http://127.0.0.1:8085/templates", pages.Url + "/templates"));
+                return config.ToString();
+            }))
+            using (PaneHost.ChangeData(m_api, "rtd_config.xml", text => text.Replace("http://127.0.0.1:8085/templates", pages.Url + "/templates")))
+            {
+                pages.Pages["/splash.htm"] = "<html><body>Welcome <a id=\"close\">close</a></body></html>";
+                pages.Pages["/templates/Client_Group_IM_Intraday_Pending_Performance_Public_Rates/ASSETMANAGER/Yes"] = "<html><body><a href=\"/book.xlsx\">Book</a></body></html>";
 
+                PaneHost.RememberLogin(m_api);
                 using (var dialogs = new Dialogs())
                 using (var host = new PaneHost())
                 {
@@ -79,11 +74,6 @@ namespace SollavoTalvelix.Tests.Pane
                     host.StatusButton("Log in");
                     Assert.Equal(9, methods.Items.Count);
                 }
-            }
-            finally
-            {
-                File.WriteAllText(m_api.DataFile("splash_screen_config.xml"), splash);
-                File.WriteAllText(m_api.DataFile("rtd_config.xml"), rtdConfig);
             }
         }
 
