@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Sollavo.TalvelixApiCommon.DataModel;
+using Sollavo.TalvelixClientCommon.DataModel;
+using Sollavo.TalvelixComAddin.Controls;
+using SollavoTalvelix.Tests.Rtd;
+using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
+
+namespace SollavoTalvelix.Tests.Pane
+{
+    [Collection("Rtd")]
+    public class QueryTests
+    {
+        const double HRBF_PRICE = 4.18 / 0.7880;
+        readonly RtdTestServer m_api;
+
+        public QueryTests(RtdTestServer api)
+        {
+            m_api = api;
+        }
+
+        static T field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        static IEnumerable<TreeNode> nodes(TreeNodeCollection roots)
+        {
+            foreach (TreeNode node in roots)
+            {
+                yield return node;
+                foreach (TreeNode child in nodes(node.Nodes))
+                    yield return child;
+            }
+        }
+
+        /// <summary>Presses Enter in the identifier box.</summary>
+        static void enter(ComboIdentifierControl box)
+        {
+            box.GetType().GetMethod("cmbIdentifier_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(box, new object[] { null, new KeyEventArgs(Keys.Return) });
+        }
+
+        /// <summary>
+        /// Group Data chosen, its Price field found through the search box, then Enter in the
+        /// identifier box: nothing for an empty identifier, the =dxg formula at the active cell
+        /// for HRBF, and the stand-in's price in the cell; a captured cell reference and a date
+        /// from the advanced panel go into the formula; with Price and Volume ticked Get Results
+        /// writes both fields across the row, or down the column without horizontal output; a
+        /// filled cell is kept when overwriting is off.
+        /// </summary>
+        [Fact]
+        public void Enter_and_Get_Results_write_the_matching_formulas_and_the_cells_show_the_values()
+        {
+            using (var dialogs = new Dialogs((form, message) =>
+            {
+                if (form.GetType().Name == "InputBoxForm")
+                    form.Controls.OfType<TextBox>().Single().Text = "E1";   // the user picks E1
+                return null;
+            }))
+            using (var host = PaneHost.LoggedIn(m_api))
+            {
+                var sheet = (Excel.Worksheet)host.Window.App.ActiveSheet;
+                var methods = host.Get<ComboBox>("cmbFunctions");
+                methods.SelectedItem = methods.Items.Cast<ApiMethodDefinition>().Single(m => m.MethodName == "GroupData");
+                var fields = host.Get<TreeViewEx>("tvFields");
+                field<TextBox>(fields, "txtSearch").Text = "pri";
+                Application.DoEvents();
+                Assert.Equal(new[] { "Price" }, nodes(fields.Tree.Nodes).Where(n => n.Nodes.Count == 0).Select(n => n.Text));
+                fields.Tree.SelectedNode = nodes(fields.Tree.Nodes).Single(n => n.Text == "Price");
+
+                var id = host.Get<ComboIdentifierControl>("ctlInstrumentId");
+                enter(id);
+                Assert.Equal("", sheet.Cells[1, 1].Formula);
+
+                id.Identifier = "HRBF";
+                enter(id);
+                Assert.Equal("=dxg(\"ANY=HRBF\",\"GroupData.Instrument.Price\")", sheet.Cells[1, 1].Formula);
+                Assert.True(PaneHost.Until(() => sheet.Cells[1, 1].Value2 is double));
+                Assert.Equal(HRBF_PRICE, (double)sheet.Cells[1, 1].Value2, 6);
+
+                // a cell reference captured with the reference button, a date from the advanced panel
+                sheet.Cells[1, 5].Value2 = "HRBF";
+                field<Button>(id, "btnReference").PerformClick();
+                Assert.Equal("=E1", id.Identifier);
+                var advanced = host.Get<CollapsiblePanel>("pnlAdvancedOptions");
+                advanced.radSingleDate.Checked = true;
+                advanced.dtSingleDate.Value = new DateTime(2024, 3, 1);
+                sheet.Cells[2, 1].Select();
+                var getResults = host.Get<Button>("btnCalculate");
+                Assert.True(PaneHost.Until(() => getResults.Enabled));
+                getResults.PerformClick();
+                Assert.Equal("=dxg(\"ANY=\"&E1&\"\",\"GroupData.Instrument.Price\",\"Mar 01 2024\")", sheet.Cells[2, 1].Formula);
+                Assert.True(PaneHost.Until(() => sheet.Cells[2, 1].Value2 is double));
+
+                // several fields: across the row (horizontal output: each field's dates run down), or down the column
+                advanced.radLatestDate.Checked = true;
+                field<TextBox>(fields, "txtSearch").Text = "";
+                id.Identifier = "HRBF";
+                foreach (TreeNode node in nodes(fields.Tree.Nodes).Where(n => n.Text == "Price" || n.Text == "Volume").ToList())
+                    node.Checked = true;
+                sheet.Cells[1, 3].Select();
+                getResults.PerformClick();
+                Preferences.getInstance().HorizontalOutput = false;
+                sheet.Cells[4, 3].Select();
+                getResults.PerformClick();
+                string price = "=dxg(\"ANY=HRBF\",\"GroupData.Instrument.Price\")", volume = "=dxg(\"ANY=HRBF\",\"GroupData.Instrument.Volume\")";
+                Assert.Equal(new object[] { price, volume, price, volume },
+                    new[] { sheet.Cells[1, 3], sheet.Cells[1, 4], sheet.Cells[4, 3], sheet.Cells[5, 3] }.Select(c => c.Formula));
+                Assert.True(PaneHost.Until(() => 980000.0.Equals(sheet.Cells[5, 3].Value2)));
+
+                // overwriting off: a filled cell stays, and the pane says why
+                Preferences.getInstance().OverwriteExisting = false;
+                id.Identifier = "ALPC";
+                sheet.Cells[4, 3].Select();
+                getResults.PerformClick();
+                Assert.Equal(price, sheet.Cells[4, 3].Formula);
+                Assert.Equal("The operation has stopped and existing cell content will not be overwritten", dialogs.Messages.Last());
+            }
+        }
+    }
+}
