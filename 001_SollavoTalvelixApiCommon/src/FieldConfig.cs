@@ -364,6 +364,9 @@ namespace Sollavo.TalvelixApiCommon
                                     rankMax.Parent = dataDef;
                             }
 
+                            foreach (var identifier in dataDef.IdentifierTypes.Values)
+                                identifier.Parent = dataDef;
+
                             dataDef.DateRestrictions = DateRestrictions;
                         }
                     }

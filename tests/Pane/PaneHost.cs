@@ -72,6 +72,17 @@ namespace SollavoTalvelix.Tests.Pane
             public void Dispose() { m_restore(); }
         }
 
+        /// <summary>Every node of the tree, depth first.</summary>
+        public static IEnumerable<TreeNode> Nodes(TreeNodeCollection roots)
+        {
+            foreach (TreeNode node in roots)
+            {
+                yield return node;
+                foreach (TreeNode child in Nodes(node.Nodes))
+                    yield return child;
+            }
+        }
+
         public T Get<T>(string name)
         {
             return (T)typeof(ActionPane).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Pane);

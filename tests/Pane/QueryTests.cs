@@ -28,16 +28,6 @@ namespace SollavoTalvelix.Tests.Pane
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        static IEnumerable<TreeNode> nodes(TreeNodeCollection roots)
-        {
-            foreach (TreeNode node in roots)
-            {
-                yield return node;
-                foreach (TreeNode child in nodes(node.Nodes))
-                    yield return child;
-            }
-        }
-
         /// <summary>Presses Enter in the identifier box.</summary>
         static void enter(ComboIdentifierControl box)
         {
@@ -70,8 +60,8 @@ namespace SollavoTalvelix.Tests.Pane
                 var fields = host.Get<TreeViewEx>("tvFields");
                 field<TextBox>(fields, "txtSearch").Text = "pri";
                 Application.DoEvents();
-                Assert.Equal(new[] { "Price" }, nodes(fields.Tree.Nodes).Where(n => n.Nodes.Count == 0).Select(n => n.Text));
-                fields.Tree.SelectedNode = nodes(fields.Tree.Nodes).Single(n => n.Text == "Price");
+                Assert.Equal(new[] { "Price" }, PaneHost.Nodes(fields.Tree.Nodes).Where(n => n.Nodes.Count == 0).Select(n => n.Text));
+                fields.Tree.SelectedNode = PaneHost.Nodes(fields.Tree.Nodes).Single(n => n.Text == "Price");
 
                 var id = host.Get<ComboIdentifierControl>("ctlInstrumentId");
                 enter(id);
@@ -101,7 +91,7 @@ namespace SollavoTalvelix.Tests.Pane
                 advanced.radLatestDate.Checked = true;
                 field<TextBox>(fields, "txtSearch").Text = "";
                 id.Identifier = "HRBF";
-                foreach (TreeNode node in nodes(fields.Tree.Nodes).Where(n => n.Text == "Price" || n.Text == "Volume").ToList())
+                foreach (TreeNode node in PaneHost.Nodes(fields.Tree.Nodes).Where(n => n.Text == "Price" || n.Text == "Volume").ToList())
                     node.Checked = true;
                 sheet.Cells[1, 3].Select();
                 getResults.PerformClick();
