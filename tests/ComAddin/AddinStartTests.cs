@@ -10,6 +10,7 @@ using Xunit;
 
 namespace SollavoTalvelix.Tests.ComAddin
 {
+    [Collection("Rtd")]   // one add-in module at a time (AddinHelper reads the current one)
     public class AddinStartTests
     {
         /// <summary>
@@ -45,7 +46,7 @@ namespace SollavoTalvelix.Tests.ComAddin
             Assert.True(Preferences.getInstance().PaneVisible);
 
             window.Close();
-            string saved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit", "Preferences.xml");
+            string saved = Path.Combine(Preferences.getInstance().ApplicationDir, "Preferences.xml");
             Assert.True(File.GetLastWriteTimeUtc(saved) >= started);
             Assert.Contains("<PaneVisible>true</PaneVisible>", File.ReadAllText(saved));
         }
