@@ -10,6 +10,7 @@ using Xunit;
 
 namespace SollavoTalvelix.Tests.ComAddin
 {
+    [Collection("Rtd")]   // one add-in module at a time (AddinHelper reads the current one)
     public class AddinStartTests
     {
         /// <summary>
