@@ -16,24 +16,19 @@ namespace SollavoTalvelix.Tests.Api
 
         public string Url { get; private set; }
 
-        public int Port { get; private set; }
-
-        public ApiServerFixture() : this(null, 0)
+        public ApiServerFixture() : this(null)
         {
         }
 
-        /// <summary>The stand-in run from serverDir (a copy with data of its own; null for the
-        /// built one) on port (0 for a free one).</summary>
-        internal ApiServerFixture(string serverDir, int port)
+        /// <summary>The stand-in run from serverDir: a copy with data of its own (null for the
+        /// built one).</summary>
+        internal ApiServerFixture(string serverDir)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
             string exe = Path.Combine(serverDir ?? BuiltServerDirectory, "ApiServer.exe");
             bool mono = Type.GetType("Mono.Runtime") != null;
             m_server = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "--port " + port)

@@ -65,6 +65,10 @@ namespace SollavoTalvelix.Tests.Rtd
                 ?? buttons(form).FirstOrDefault(b => button == null && b.Text.Replace("&", "") == "Yes");
             if (press != null)
                 press.PerformClick();
+            // A click that sets the result does not wake a modal loop that has no other message
+            // waiting (Mono): closing the dialog does, and keeps the result.
+            if (form.DialogResult != DialogResult.None)
+                form.Close();
         }
 
         static IEnumerable<Button> buttons(Control parent)

@@ -197,6 +197,139 @@ namespace SollavoTalvelix.Tests.Rtd
             Assert.Contains(batches, line => line.EndsWith("BATCH QUERY: 4 topics"));
         }
 
+        [Fact]
+        public void SysInfo_fields_are_answered_at_once()
+        {
+            using (new Dialogs())
+            {
+                Application excel = newExcel();
+                try
+                {
+                    Func<string, object> field = name => rtd(excel, "SysInfo", "", name);
+                    Assert.Equal("4.2", field("ClientVersion"));
+                    Assert.Equal(m_api.Url, field("ServerUrl"));
+                    Assert.Equal("4.2", field("ServerVersion"));
+                    Assert.True(DateTime.Now - DateTime.Parse((string)field("SessionStart")) < TimeSpan.FromMinutes(1));
+                    Assert.Equal(new DateTime(2024, 3, 4), field("LatestDataDate"));
+                    Assert.Equal(new DateTime(2024, 3, 1), field("EarliestDataDate"));
+                    Assert.Equal(new DateTime(2024, 3, 5), field("LatestIntradayDataDate"));
+                    Assert.Equal("analyst", field("UserName"));
+                    Assert.Equal("ASSETMANAGER", field("ClientType"));
+                    Assert.Equal("http://127.0.0.1:8085/templates/Client_Group_IM_Intraday_Pending_Performance_Public_Rates/ASSETMANAGER/Yes", field("TemplatesUrl"));
+                    Assert.Equal("USD", field("ClientCurrency"));
+                    Assert.Equal("True", field("HasPermission;Rates"));
+                    Assert.Equal("False", field("HasPermission;Internal"));
+                    Assert.Equal("#DX: INSUFFICIENT PARAMETERS SPECIFIED#", field("HasPermission"));
+                    Assert.Equal("#DX: INVALID SYSTEM INFO FIELD#", field("Weather"));
+                    Assert.Equal("#DX: INSUFFICIENT PARAMETERS SPECIFIED#", rtd(excel, "SysInfo", ""));
+                }
+                finally
+                {
+                    excel.Quit();
+                }
+            }
+        }
+
+        [Fact]
+        public void Login_logout_and_refresh_topics_and_disconnected_topics()
+        {
+            using (var dialogs = new Dialogs())
+            {
+                var host = new Host();
+                Assert.Equal(1, host.Server.ServerStart(host));
+                try
+                {
+                    Assert.Equal(PENDING, host.Connect(1, HRBF_PRICE));
+                    Assert.Equal(4.18 / 0.7880, (double)host.Next(1), 6);
+
+                    Assert.Equal(NON_DATA, host.Connect(2, "Refresh"));
+                    Assert.Equal(4.18 / 0.7880, (double)host.Next(1), 6);
+                    Assert.Equal("#DX: INVALID DATE SPECIFIED#", host.Connect(3, "Refresh", "someday"));
+
+                    Assert.Equal(NON_DATA, host.Connect(4, "Login"));
+                    Assert.Equal("You are currently logged in.", dialogs.Messages.Last());
+
+                    Assert.Equal(NON_DATA, host.Connect(5, "Logout"));
+                    Assert.Equal(new[] { "Are you sure you wish to log out?", "You have been successfully logged out." }, dialogs.Messages.Skip(1));
+                    Assert.Equal(String.Empty, new RegistryHelper().UserName);
+                    Assert.Equal(OFFLINE, host.Connect(6, "GroupData", "2024-03-04", "Volume", "", "", "TICKER", "HRBF"));
+
+                    Assert.Equal(NON_DATA, host.Connect(7, "Login"));
+                    Assert.Equal(new[] { "Credentials: ObreNex Toolkit", "You have been successfully logged in." }, dialogs.Messages.Skip(3));
+                    Assert.Equal(980000.0, host.Next(6));   // the topic asked for offline
+
+                    host.Server.DisconnectData(1);
+                    Thread.Sleep(1000);
+                    host.Values.Clear();
+                    Assert.Equal(NON_DATA, host.Connect(8, "Refresh", "2024-03-04"));
+                    Assert.Equal(980000.0, host.Next(6));
+                    Assert.False(host.Values.ContainsKey(1));
+                }
+                finally
+                {
+                    host.Server.ServerTerminate();
+                }
+            }
+        }
+
+        [Fact]
+        public void Polling_for_data_updates_queries_the_topics_of_an_updated_date_again()
+        {
+            string archive = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ObreNex Toolkit", "DataUpdateInfoData.xml");
+            File.Delete(archive);
+            string data = File.ReadAllText(m_api.DataFile("stand_in_data.xml"));
+            using (new Dialogs())
+            {
+                var host = new Host();
+                Assert.Equal(1, host.Server.ServerStart(host));
+                try
+                {
+                    Assert.Equal(PENDING, host.Connect(1, "GroupData", "2024-03-04", "Volume", "", "", "TICKER", "ALPC"));
+                    Assert.Equal(610000.0, host.Next(1));
+                    Assert.True(RtdTestServer.Until(() => File.Exists(archive)));   // first check: nothing new
+
+                    // The server publishes a new volume for that date; its update time lies a
+                    // little ahead, so the next check is sure to be older than it.
+                    XDocument changed = XDocument.Parse(data);
+                    XElement alpc = changed.Root.Element("Entities").Elements().Single(e => (string)e.Attribute("dxlid") == "DX00000103");
+                    alpc.Elements("Value").Single(v => (string)v.Attribute("field") == "Volume").Value = "720000";
+                    changed.Root.Element("Updates").Add(new XElement("Update", new XAttribute("dataType", "Data"), new XAttribute("dataDate", "2024-03-04"),
+                        new XAttribute("updated", DateTime.UtcNow.AddSeconds(3)), new XAttribute("dxlid", "DX00000103")));
+                    changed.Save(m_api.DataFile("stand_in_data.xml"));
+                    clearServerCache();
+
+                    Assert.Equal(720000.0, host.Next(1));
+                }
+                finally
+                {
+                    host.Server.ServerTerminate();
+                    File.WriteAllText(m_api.DataFile("stand_in_data.xml"), data);
+                    clearServerCache();
+                }
+            }
+        }
+
+        void clearServerCache()
+        {
+            var admin = m_api.Server.NewClient();
+            admin.loginHashed("admin", admin.validate("admin", "Alpine-99"));
+            admin.clearDataCache();
+        }
+
+        [Fact]
+        public void ServerTerminate_logs_out_and_removes_the_shared_data_file()
+        {
+            using (new Dialogs())
+            {
+                Application excel = newExcel();
+                Assert.Equal("analyst", rtd(excel, "SysInfo", "", "UserName"));
+                Assert.True(SharedData.DeserializeFromXml().IsLoggedIn);
+
+                excel.Quit();
+                Assert.False(File.Exists(SharedData.StoragePath));
+            }
+        }
+
         /// <summary>The RTD server's log lines written since the time given.</summary>
         static IEnumerable<string> logSince(DateTime start)
         {

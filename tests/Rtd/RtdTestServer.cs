@@ -17,16 +17,15 @@ namespace SollavoTalvelix.Tests.Rtd
     public class RtdCollection : ICollectionFixture<RtdTestServer> { }
 
     /// <summary>
-    /// The API server stand-in run from a copy of its own, so that a test may change its data and
-    /// stop and start it on the same port, with rtd_config timings short enough for tests; the
-    /// client's rtdlocal_config.xml points at it while the tests run.
+    /// The API server stand-in run from a copy of its own, so that a test may change its data,
+    /// with rtd_config timings short enough for tests; the client's rtdlocal_config.xml points at
+    /// it while the tests run.
     /// </summary>
     public sealed class RtdTestServer : IDisposable
     {
         readonly string m_dir = Path.Combine(Path.GetTempPath(), "rtd-api-" + Guid.NewGuid().ToString("N"));
         readonly string m_shippedLocalConfig = File.ReadAllText(RtdLocalConfig.GetFileName());
         ApiServerFixture m_server;
-        bool m_stopped;
 
         public RtdTestServer()
         {
@@ -43,7 +42,7 @@ namespace SollavoTalvelix.Tests.Rtd
             config.Root.Element("UpdateTypes").Elements().First().SetAttributeValue("RefreshFrequencyInMilliseconds", 1000);
             config.Save(DataFile("rtd_config.xml"));
 
-            m_server = new ApiServerFixture(m_dir, 0);
+            m_server = new ApiServerFixture(m_dir);
             RtdLocalConfig.init();
             RtdLocalConfig.Instance.ApiUrl = Url;
             RtdLocalConfig.saveXmlToFilePreserveFormatting();
@@ -66,23 +65,9 @@ namespace SollavoTalvelix.Tests.Rtd
 
         public ApiServerFixture Server { get { return m_server; } }
 
-        public void Stop()
-        {
-            m_server.Dispose();
-            m_stopped = true;
-        }
-
-        /// <summary>Starts the stopped server again on its port (a new process, so no sessions).</summary>
-        public void Start()
-        {
-            m_server = new ApiServerFixture(m_dir, m_server.Port);
-            m_stopped = false;
-        }
-
         public void Dispose()
         {
-            if (!m_stopped)
-                m_server.Dispose();
+            m_server.Dispose();
             File.WriteAllText(RtdLocalConfig.GetFileName(), m_shippedLocalConfig);
             RtdLocalConfig.init();
             try { Directory.Delete(m_dir, true); } catch (IOException) { }
