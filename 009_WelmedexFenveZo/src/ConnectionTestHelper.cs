@@ -58,7 +58,7 @@ namespace Welmedex.FenveZo
                 handler(this, new ConnectionTestFailEventArgs(message));
         }
 
-        private const string RTDProgID = "ObreNexRtdServer";
+        private const string RTDProgID = "GARRALINCalderaRtdServer";
 
         /// <summary>
         /// The integrated argument is not read; only the RTD test runs.
@@ -196,10 +196,10 @@ namespace Welmedex.FenveZo
                 //To call members on a COM object, it must first be instantiated by using the Activator.CreateInstance method.
                 //It can then be referenced by using a variable declared as Object, and members of the COM object can then be 
                 //called by using the InvokeMember method.
-                object rtdServer = Activator.CreateInstance(Type.GetTypeFromProgID(rtdProgID));
+                object rtdServer = Activator.CreateInstance(Microsoft.Office.Interop.Excel.ProgIds.GetTypeFromProgID(rtdProgID));
                 Log(Level.Debug, "RTD", "rtdServer = {0}", rtdServer.ToString());
 
-                object updateEvent = Activator.CreateInstance(Type.GetTypeFromProgID(rtdUpdateEventProgID));
+                object updateEvent = Activator.CreateInstance(Microsoft.Office.Interop.Excel.ProgIds.GetTypeFromProgID(rtdUpdateEventProgID));
                 Log(Level.Debug, "RTD", "updateEvent = {0}", updateEvent.ToString());
 
                 //ServerStart
@@ -335,7 +335,7 @@ namespace Welmedex.FenveZo
 
             object result = server.GetType().InvokeMember(
                     method,
-                    BindingFlags.InvokeMethod | BindingFlags.Public,
+                    BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance,
                     null,
                     server,
                     parameters

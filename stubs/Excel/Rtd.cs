@@ -142,40 +142,12 @@ namespace Microsoft.Office.Interop.Excel
         {
             IRtdServer server;
             if (m_servers.TryGetValue(progId, out server)) return server;
-            Type type = FindProgId(AppDomain.CurrentDomain.GetAssemblies(), progId);
-            if (type == null)
-            {
-                List<Assembly> beside = new List<Assembly>();
-                foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
-                {
-                    try { beside.Add(Assembly.LoadFrom(file)); } catch { }
-                }
-                type = FindProgId(beside, progId);
-            }
-            if (type == null) throw new COMException("Cannot start RTD server " + progId);
+            Type type = ProgIds.GetTypeFromProgID(progId);
+            if (type == null || !typeof(IRtdServer).IsAssignableFrom(type)) throw new COMException("Cannot start RTD server " + progId);
             server = (IRtdServer)Activator.CreateInstance(type);
             m_servers[progId] = server;
             server.ServerStart(this);
             return server;
-        }
-
-        private static Type FindProgId(IEnumerable<Assembly> assemblies, string progId)
-        {
-            foreach (Assembly assembly in assemblies)
-            {
-                Type[] types;
-                try { types = assembly.GetTypes(); }
-                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                catch { continue; }
-                foreach (Type type in types)
-                {
-                    ProgIdAttribute attr = (ProgIdAttribute)Attribute.GetCustomAttribute(type, typeof(ProgIdAttribute));
-                    if (attr != null && string.Equals(attr.Value, progId, StringComparison.OrdinalIgnoreCase)
-                        && typeof(IRtdServer).IsAssignableFrom(type))
-                        return type;
-                }
-            }
-            return null;
         }
 
         /// <summary>New data is waiting: fetched and shown when Excel is next free, on its own
@@ -218,6 +190,51 @@ namespace Microsoft.Office.Interop.Excel
             m_servers.Clear();
             m_topics.Clear();
             m_byId.Clear();
+        }
+    }
+
+    /// <summary>Stand-in for the registry of COM classes: the class of a ProgId, from the COM
+    /// registry where the runtime has one, else a class marked [ProgId] among the loaded
+    /// assemblies, then among those beside the program.</summary>
+    public static class ProgIds
+    {
+        public static Type GetTypeFromProgID(string progId)
+        {
+            try
+            {
+                Type registered = Type.GetTypeFromProgID(progId);
+                if (registered != null) return registered;
+            }
+            catch (NotImplementedException) { }   // Mono: no unmanaged activation
+            Type type = FindProgId(AppDomain.CurrentDomain.GetAssemblies(), progId);
+            if (type == null)
+            {
+                List<Assembly> beside = new List<Assembly>();
+                foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                {
+                    try { beside.Add(Assembly.LoadFrom(file)); } catch { }
+                }
+                type = FindProgId(beside, progId);
+            }
+            return type;
+        }
+
+        private static Type FindProgId(IEnumerable<Assembly> assemblies, string progId)
+        {
+            foreach (Assembly assembly in assemblies)
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                catch { continue; }
+                foreach (Type type in types)
+                {
+                    ProgIdAttribute attr = (ProgIdAttribute)Attribute.GetCustomAttribute(type, typeof(ProgIdAttribute));
+                    if (attr != null && string.Equals(attr.Value, progId, StringComparison.OrdinalIgnoreCase))
+                        return type;
+                }
+            }
+            return null;
         }
     }
 }
