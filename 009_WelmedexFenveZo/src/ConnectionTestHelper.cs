@@ -285,7 +285,7 @@ namespace Welmedex.FenveZo
             }
             finally
             {
-                // Reads the newest ApplicationLog file in the Personal folder's "ObreNex Toolkit"
+                // Reads the newest ApplicationLog file in the Personal folder's "GARRALIN Caldera Toolkit"
                 // directory. If no such file exists, only the in-memory log is reported.
                 FileInfo mostRecentlyCreatedLogFile = SharedHelper.GetMostRecentLogFile(LogDirectoryPath);
                 string logs = string.Empty;
@@ -363,7 +363,7 @@ namespace Welmedex.FenveZo
             return result;
         }
 
-        private string LogDirectoryPath { get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ObreNex Toolkit"); } }
+        private string LogDirectoryPath { get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit"); } }
 
         private void Log(Level logLevel, string category, string format, params object[] args)
         {

@@ -255,7 +255,7 @@ namespace SollavoTalvelix.Tests.Rtd
                     Assert.Equal(OFFLINE, host.Connect(6, "GroupData", "2024-03-04", "Volume", "", "", "TICKER", "HRBF"));
 
                     Assert.Equal(NON_DATA, host.Connect(7, "Login"));
-                    Assert.Equal(new[] { "Credentials: ObreNex Toolkit", "You have been successfully logged in." }, dialogs.Messages.Skip(3));
+                    Assert.Equal(new[] { "Credentials: GARRALIN Caldera Toolkit", "You have been successfully logged in." }, dialogs.Messages.Skip(3));
                     Assert.Equal(980000.0, host.Next(6));   // the topic asked for offline
 
                     host.Server.DisconnectData(1);
@@ -275,7 +275,7 @@ namespace SollavoTalvelix.Tests.Rtd
         [Fact]
         public void Polling_for_data_updates_queries_the_topics_of_an_updated_date_again()
         {
-            string archive = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ObreNex Toolkit", "DataUpdateInfoData.xml");
+            string archive = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit", "DataUpdateInfoData.xml");
             File.Delete(archive);
             string data = File.ReadAllText(m_api.DataFile("stand_in_data.xml"));
             using (new Dialogs())
