@@ -1,6 +1,7 @@
 // Stand-in for the API server's data plug-in. The API server stand-in (stubs/ApiServer) loads it
 // by MEF through 001's PluginDataProviderConfig; it answers getData, the update dates and the
-// permission checks from the server's data file (data/stand_in_data.xml beside the server).
+// permission checks from the server's data file (data/stand_in_data.xml beside the server),
+// and ranked data (searches, rankings) from the rank maximums of the field config.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,7 +25,7 @@ namespace Sollavo.ApiServerPlugin
 
         public IPluginDataProvider GetDataProvider(PluginContext context, ApiDataDefinition dataDefinition)
         {
-            return new StandInDataProvider(this, dataDefinition.DataType);
+            return new StandInDataProvider(this, dataDefinition);
         }
 
         public IPluginDataUpdateHandler GetDataUpdateHandler(PluginContext context, string dataType)
@@ -45,13 +46,26 @@ namespace Sollavo.ApiServerPlugin
                 .Where(u => String.Equals((string)u.Attribute("dataType"), dataType, StringComparison.OrdinalIgnoreCase));
         }
 
+        const string RANK = "RANK";
+
+        internal static bool IsRanked(QueryItem item)
+        {
+            return item.Identifiers.Any(i => String.Equals(i.Type, RANK, StringComparison.OrdinalIgnoreCase));
+        }
+
         /// <summary>
         /// The entity of the data type whose identifiers hold every identifier of the item
-        /// (DATATYPE aside; ANY matches a value of any type), or null.
+        /// (DATATYPE aside; ANY matches a value of any type), or null. An item with a rank is
+        /// the instrument at that rank among those the other identifiers find (see Ranked).
         /// </summary>
-        internal XElement FindEntity(QueryItem item, string dataType)
+        internal XElement FindEntity(QueryItem item, string dataType, RankMaximum order = null)
         {
             var ids = item.Identifiers.Where(i => !String.Equals(i.Type, ApiMethodDefinition.ID_TYPE_DATATYPE, StringComparison.OrdinalIgnoreCase)).ToList();
+            ItemIdentifier rank = ids.FirstOrDefault(i => String.Equals(i.Type, RANK, StringComparison.OrdinalIgnoreCase));
+            int position;
+            if (rank != null)
+                return Int32.TryParse(Identifier.decode(rank.Value), out position) && position > 0
+                    ? Ranked(ids.Where(i => i != rank), order).ElementAtOrDefault(position - 1) : null;
             if (ids.Count == 0)
                 return null;
             return Entities.FirstOrDefault(e =>
@@ -59,6 +73,41 @@ namespace Sollavo.ApiServerPlugin
                 && ids.All(i => e.Elements("Id").Any(x =>
                     (i.Type.Equals(Identifier.ANY, StringComparison.OrdinalIgnoreCase) || i.Type.Equals((string)x.Attribute("type"), StringComparison.OrdinalIgnoreCase))
                     && Identifier.decode(i.Value).Equals((string)x.Attribute("value"), StringComparison.OrdinalIgnoreCase))));
+        }
+
+        /// <summary>
+        /// The instruments with, for each identifier, a field or identifier of its type that
+        /// contains its value (ANY: any identifier or the name; instrument type Any: every type),
+        /// ordered by the latest value of the rank maximum's field in its direction, or in the
+        /// file's order without a rank maximum.
+        /// </summary>
+        IEnumerable<XElement> Ranked(IEnumerable<ItemIdentifier> ids, RankMaximum order)
+        {
+            var found = Entities.Where(e => (string)e.Attribute("dataType") == "INSTRUMENT"
+                && ids.All(i => contains(e, i.Type, Identifier.decode(i.Value))));
+            if (order == null)
+                return found;
+            Func<XElement, string> text = e => (string)e.Elements("Value")
+                .Where(v => String.Equals((string)v.Attribute("field"), order.RankType, StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(v => (DateTime?)v.Attribute("date")).FirstOrDefault();
+            Func<XElement, double?> number = e =>
+            {
+                double n;
+                return Double.TryParse(text(e), NumberStyles.Float, CultureInfo.InvariantCulture, out n) ? n : (double?)null;
+            };
+            return order.Direction == RankMaximum.RankDirection.Descending.ToString()
+                ? found.OrderByDescending(number).ThenByDescending(text) : found.OrderBy(number).ThenBy(text);
+        }
+
+        static bool contains(XElement entity, string type, string value)
+        {
+            if (type.Equals("INSTRUMENTTYPE", StringComparison.OrdinalIgnoreCase) && value.Equals("Any", StringComparison.OrdinalIgnoreCase))
+                return true;
+            bool any = type.Equals(Identifier.ANY, StringComparison.OrdinalIgnoreCase);
+            return entity.Elements("Id").Where(x => any || type.Equals((string)x.Attribute("type"), StringComparison.OrdinalIgnoreCase))
+                .Select(x => (string)x.Attribute("value"))
+                .Concat(entity.Elements("Value").Where(v => (any ? "InstrumentName" : type).Equals((string)v.Attribute("field"), StringComparison.OrdinalIgnoreCase)).Select(v => v.Value))
+                .Any(t => t.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         /// <summary>Units of the currency per US dollar on the date, or on the latest date before it.</summary>
@@ -79,22 +128,22 @@ namespace Sollavo.ApiServerPlugin
     public class StandInDataProvider : IPluginDataProvider
     {
         readonly StandInDataProviderFactory m_factory;
-        readonly string m_dataType;
+        readonly ApiDataDefinition m_definition;
         readonly Dictionary<QueryItem, XElement> m_entities = new Dictionary<QueryItem, XElement>();
         XElement m_entity;
         string m_filter;
         DateTime m_date;
 
-        public StandInDataProvider(StandInDataProviderFactory factory, string dataType)
+        public StandInDataProvider(StandInDataProviderFactory factory, ApiDataDefinition definition)
         {
             m_factory = factory;
-            m_dataType = dataType;
+            m_definition = definition;
         }
 
         public void initialise(IEnumerable<QueryItem> queryItems)
         {
             foreach (QueryItem item in queryItems)
-                m_entities[item] = m_factory.FindEntity(item, m_dataType);
+                m_entities[item] = m_factory.FindEntity(item, m_definition.DataType, m_definition.RankMaximums.Values.FirstOrDefault());
         }
 
         public bool setItemContext(QueryItem queryItem)
@@ -119,16 +168,26 @@ namespace Sollavo.ApiServerPlugin
 
         public bool isPropertySupported(ApiProperty property)
         {
-            return m_entity.Elements("Value").Any(v => String.Equals((string)v.Attribute("field"), property.Name, StringComparison.OrdinalIgnoreCase));
+            return m_entity.Elements("Value").Any(v => String.Equals((string)v.Attribute("field"), property.Name, StringComparison.OrdinalIgnoreCase))
+                || identifier(property) != null;
+        }
+
+        /// <summary>The entity's identifier of the type the field is named after (ISIN, DXLID, ...).</summary>
+        XElement identifier(ApiProperty property)
+        {
+            return m_entity.Elements("Id").FirstOrDefault(x => String.Equals((string)x.Attribute("type"), property.Name, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
         /// The value of the field for the modifier and filter on the context date (the latest date
         /// for QueryDate.DATE_LATEST, any date for a field that does not depend on dates),
-        /// converted to the client currency where the property applies exchange rates.
+        /// converted to the client currency where the property applies exchange rates; a field
+        /// named after an identifier type is that identifier.
         /// </summary>
         public object getResult(ApiProperty property, object modifierResultKey, string currencyIso, ApiErrorList errorList)
         {
+            if (identifier(property) != null)
+                return (string)identifier(property).Attribute("value");
             string modifier = modifierResultKey as string ?? String.Empty;
             var values = m_entity.Elements("Value").Where(v =>
                 String.Equals((string)v.Attribute("field"), property.Name, StringComparison.OrdinalIgnoreCase)
@@ -183,7 +242,8 @@ namespace Sollavo.ApiServerPlugin
 
         /// <summary>
         /// With items, only updates of their instruments and updates of all instruments (no
-        /// DXLID) count; each data date keeps its latest update time.
+        /// DXLID) count, and any instrument's for a ranked item (its instrument is chosen by the
+        /// data); each data date keeps its latest update time.
         /// </summary>
         public DataUpdateInfoList getDataUpdates(DataUpdateQuery updateQuery)
         {
@@ -191,13 +251,14 @@ namespace Sollavo.ApiServerPlugin
                 .Select(i => m_factory.FindEntity(i, null)).Where(e => e != null)
                 .Select(e => (string)e.Attribute("dxlid")), StringComparer.OrdinalIgnoreCase);
             DateTime since = updateQuery.LastQueryDateTime.ToUniversalTime();
+            bool anyInstrument = updateQuery.Items.Count == 0 || updateQuery.Items.Any(StandInDataProviderFactory.IsRanked);
 
             var list = new DataUpdateInfoList();
             foreach (XElement update in m_factory.Updates(m_dataType))
             {
                 DateTime updated = ((DateTime)update.Attribute("updated")).ToUniversalTime();
                 string dxlid = (string)update.Attribute("dxlid");
-                if (updated <= since || (updateQuery.Items.Count > 0 && dxlid != null && !dxlids.Contains(dxlid)))
+                if (updated <= since || (!anyInstrument && dxlid != null && !dxlids.Contains(dxlid)))
                     continue;
                 DateTime dataDate = (DateTime)update.Attribute("dataDate");
                 DataUpdateInfo info = list.Find(dataDate);
