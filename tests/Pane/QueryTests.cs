@@ -112,5 +112,41 @@ namespace SollavoTalvelix.Tests.Pane
                 Assert.Equal("The operation has stopped and existing cell content will not be overwritten", dialogs.Messages.Last());
             }
         }
+
+        /// <summary>
+        /// Most Traded (ranked instruments) chosen, a market typed and the split button's ranged
+        /// result picked: Get Results writes a block of ranks 1 to 3 down from the active cell,
+        /// and the cells show Europe's instruments by volume, the third rank none.
+        /// </summary>
+        [Fact]
+        public void Get_Results_with_a_ranked_range_writes_a_formula_per_rank()
+        {
+            using (new Dialogs())
+            using (var host = PaneHost.LoggedIn(m_api))
+            {
+                var sheet = (Excel.Worksheet)host.Window.App.ActiveSheet;
+                var methods = host.Get<ComboBox>("cmbFunctions");
+                methods.SelectedItem = methods.Items.Cast<ApiMethodDefinition>().Single(m => m.MethodName == "GroupData");
+                var fields = host.Get<TreeViewEx>("tvFields");
+                var mostTraded = PaneHost.Nodes(fields.Tree.Nodes).Single(n => n.Text == "Most Traded");
+                fields.Tree.SelectedNode = PaneHost.Nodes(mostTraded.Nodes).Single(n => n.Text == "Instrument Name");
+                host.Get<ComboIdentifierControl>("ctlRankedInstrumentId").Identifier = "Europe";
+
+                var ranged = host.Get<ToolStripMenuItem>("mnuRangedResult");
+                Assert.True(PaneHost.Until(() => ranged.Enabled));
+                // the user picks the ranged result in the split button's menu
+                typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(ranged.Owner, new object[] { new ToolStripItemClickedEventArgs(ranged) });
+                host.Get<NumericUpDown>("numRankRangeSize").Value = 3;
+                host.Get<Button>("btnCalculate").PerformClick();
+
+                string formula = "=dxg(\"Market=Europe;Rank={0}\",\"GroupData.MostTraded.InstrumentName\")";
+                Assert.Equal(new object[] { string.Format(formula, 1), string.Format(formula, 2), string.Format(formula, 3) },
+                    new[] { sheet.Cells[1, 1], sheet.Cells[2, 1], sheet.Cells[3, 1] }.Select(c => c.Formula));
+                Assert.True(PaneHost.Until(() => "Alpine Chemie AG".Equals(sheet.Cells[2, 1].Value2)));
+                Assert.Equal("Harbour Foods plc", sheet.Cells[1, 1].Value2);
+                Assert.StartsWith("#DX:", (string)sheet.Cells[3, 1].Value2);
+            }
+        }
     }
 }
