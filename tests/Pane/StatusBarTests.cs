@@ -64,7 +64,7 @@ namespace SollavoTalvelix.Tests.Pane
                     Assert.True(PaneHost.Until(() => 610000.0.Equals(cell.Value2)));
                     DateTime refreshed = DateTime.Now;
                     host.StatusButton("Refresh");
-                    Assert.True(PaneHost.Until(() => rtdLogSince(refreshed).Any(line => line.EndsWith("BATCH QUERY: 1 topics"))));
+                    Assert.True(PaneHost.Until(() => RtdTestServer.LogSince(refreshed).Any(line => line.EndsWith("BATCH QUERY: 1 topics"))));
 
                     host.StatusButton("Log out");
                     Assert.False(AddinHelper.IsLoggedIn);
@@ -74,19 +74,6 @@ namespace SollavoTalvelix.Tests.Pane
                     host.StatusButton("Log in");
                     Assert.Equal(9, methods.Items.Count);
                 }
-            }
-        }
-
-        /// <summary>The RTD server's log lines written since the time given.</summary>
-        static string[] rtdLogSince(DateTime start)
-        {
-            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit");
-            string file = new DirectoryInfo(dir).GetFiles("ApplicationLog_RtdServer_*.txt").OrderBy(f => f.LastWriteTime).Last().FullName;
-            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            {
-                DateTime time;
-                return reader.ReadToEnd().Split('\n').Select(line => line.TrimEnd('\r'))
-                    .Where(line => line.Length > 23 && DateTime.TryParse(line.Substring(0, 23), out time) && time >= start.AddMilliseconds(-1)).ToArray();
             }
         }
     }

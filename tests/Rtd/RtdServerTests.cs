@@ -192,7 +192,7 @@ namespace SollavoTalvelix.Tests.Rtd
                     excel.Quit();
                 }
             }
-            string[] batches = logSince(start).Where(line => line.Contains("BATCH QUERY")).ToArray();
+            string[] batches = RtdTestServer.LogSince(start).Where(line => line.Contains("BATCH QUERY")).ToArray();
             Assert.Equal(9, batches.Length);
             Assert.Contains(batches, line => line.EndsWith("BATCH QUERY: 4 topics"));
         }
@@ -327,19 +327,6 @@ namespace SollavoTalvelix.Tests.Rtd
 
                 excel.Quit();
                 Assert.False(File.Exists(SharedData.StoragePath));
-            }
-        }
-
-        /// <summary>The RTD server's log lines written since the time given.</summary>
-        static IEnumerable<string> logSince(DateTime start)
-        {
-            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit");
-            string file = new DirectoryInfo(dir).GetFiles("ApplicationLog_RtdServer_*.txt").OrderBy(f => f.LastWriteTime).Last().FullName;
-            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            {
-                DateTime time;
-                return reader.ReadToEnd().Split('\n')
-                    .Where(line => line.Length > 23 && DateTime.TryParse(line.Substring(0, 23), out time) && time >= start.AddMilliseconds(-1)).ToList();
             }
         }
     }

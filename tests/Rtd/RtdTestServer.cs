@@ -23,6 +23,19 @@ namespace SollavoTalvelix.Tests.Rtd
     /// </summary>
     public sealed class RtdTestServer : IDisposable
     {
+        /// <summary>The RTD server's log lines written since the time given.</summary>
+        internal static string[] LogSince(DateTime start)
+        {
+            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit");
+            string file = new DirectoryInfo(dir).GetFiles("ApplicationLog_RtdServer_*.txt").OrderBy(f => f.LastWriteTime).Last().FullName;
+            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                DateTime time;
+                return reader.ReadToEnd().Split('\n').Select(line => line.TrimEnd('\r'))
+                    .Where(line => line.Length > 23 && DateTime.TryParse(line.Substring(0, 23), out time) && time >= start.AddMilliseconds(-1)).ToArray();
+            }
+        }
+
         readonly string m_dir = Path.Combine(Path.GetTempPath(), "rtd-api-" + Guid.NewGuid().ToString("N"));
         readonly string m_shippedLocalConfig = File.ReadAllText(RtdLocalConfig.GetFileName());
         ApiServerFixture m_server;

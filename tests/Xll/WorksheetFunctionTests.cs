@@ -123,7 +123,7 @@ namespace SollavoTalvelix.Tests.Xll
                 excel.Settle("A1");
                 DateTime refreshed = DateTime.Now;
                 Assert.Equal(NON_DATA, excel.App.Evaluate("=dxrefresh()"));
-                Assert.True(RtdTestServer.Until(() => rtdLogSince(refreshed).Any(line => line.EndsWith("BATCH QUERY: 1 topics"))));
+                Assert.True(RtdTestServer.Until(() => RtdTestServer.LogSince(refreshed).Any(line => line.EndsWith("BATCH QUERY: 1 topics"))));
                 Assert.Equal(610000.0, excel["A1"]);
 
                 Assert.Equal(NON_DATA, excel.App.Evaluate("=dxlogout()"));
@@ -160,19 +160,6 @@ namespace SollavoTalvelix.Tests.Xll
                 Assert.Equal("message", excel.Enter("D2", "=dxIfMessage(A2,\"message\")"));
                 Assert.Equal(980000.0, excel.Enter("D3", "=dxIfMessage(A3,\"message\")"));
                 Assert.Equal(excel["A4"], excel.Enter("D4", "=dxIfMessage(A4,\"message\")"));
-            }
-        }
-
-        /// <summary>The RTD server's log lines written since the time given.</summary>
-        static string[] rtdLogSince(DateTime start)
-        {
-            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit");
-            string file = new DirectoryInfo(dir).GetFiles("ApplicationLog_RtdServer_*.txt").OrderBy(f => f.LastWriteTime).Last().FullName;
-            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            {
-                DateTime time;
-                return reader.ReadToEnd().Split('\n').Select(line => line.TrimEnd('\r'))
-                    .Where(line => line.Length > 23 && DateTime.TryParse(line.Substring(0, 23), out time) && time >= start.AddMilliseconds(-1)).ToArray();
             }
         }
     }
