@@ -127,11 +127,13 @@ namespace Sollavo.ApiServer
             catch (Exception ex)
             {
                 Console.Error.WriteLine(ex);
-                context.Response.StatusCode = 500;
+                try { context.Response.StatusCode = 500; }
+                catch (InvalidOperationException) { }   // the response had begun
             }
             finally
             {
-                context.Response.Close();
+                try { context.Response.Close(); }
+                catch (Exception) { }   // the client has gone
             }
         }
 

@@ -273,6 +273,44 @@ namespace SollavoTalvelix.Tests.Rtd
         }
 
         [Fact]
+        public void Heartbeat_goes_offline_when_the_server_stops_answering_and_online_when_it_answers_again()
+        {
+            using (var relay = new Relay(m_api.Url))
+            using (var dialogs = new Dialogs())
+            {
+                RtdLocalConfig.Instance.ApiUrl = relay.Url;
+                RtdLocalConfig.saveXmlToFilePreserveFormatting();
+                var host = new Host();
+                try
+                {
+                    // The offline and online notices are shown on the server's timer thread, a pool
+                    // thread. WinForms would leave its context there, and Mono's HttpWebRequest,
+                    // which waits on its own async work, would then wait for it until the timeout.
+                    System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+                    Assert.Equal(1, host.Server.ServerStart(host));
+                    Assert.Equal(PENDING, host.Connect(1, HRBF_PRICE));
+                    Assert.Equal(4.18 / 0.7880, (double)host.Next(1), 6);
+                    Assert.Equal(1, host.Server.Heartbeat());   // Excel's check that the server lives
+
+                    relay.Stop();   // more failed heartbeats than HeartbeatFailureTolerance, then the notice
+                    Assert.True(RtdTestServer.Until(() => dialogs.Messages.Any(m => m.StartsWith("An error occurred while attempting to connect to the server."))));
+                    Assert.Equal(OFFLINE, host.Connect(2, "GroupData", "2024-03-04", "Volume", "", "", "TICKER", "HRBF"));
+
+                    relay.Start();
+                    Assert.True(RtdTestServer.Until(() => dialogs.Messages.Contains("You are now online.")));
+                    Assert.Equal(980000.0, host.Next(2));   // the topic asked for offline
+                }
+                finally
+                {
+                    host.Server.ServerTerminate();
+                    RtdLocalConfig.Instance.ApiUrl = m_api.Url;
+                    RtdLocalConfig.saveXmlToFilePreserveFormatting();
+                    System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = true;
+                }
+            }
+        }
+
+        [Fact]
         public void Polling_for_data_updates_queries_the_topics_of_an_updated_date_again()
         {
             string archive = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GARRALIN Caldera Toolkit", "DataUpdateInfoData.xml");
