@@ -18,6 +18,9 @@ namespace ExcelHost
         {
             Application.EnableVisualStyles();
             HostWindow window = new HostWindow();
+            // The window's thread keeps its WinForms context; a dialog shown on a pool thread (the
+            // RTD server's timer) leaves none there, which Mono's HttpWebRequest would wait on.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             Type addin = FindAddin(AppDomain.CurrentDomain.BaseDirectory);
             if (addin != null)
             {
