@@ -24,10 +24,7 @@ namespace SollavoTalvelix.Tests.Api
         /// built one).</summary>
         internal ApiServerFixture(string serverDir)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
 
             string exe = Path.Combine(serverDir ?? BuiltServerDirectory, "ApiServer.exe");
             bool mono = Type.GetType("Mono.Runtime") != null;
@@ -40,6 +37,16 @@ namespace SollavoTalvelix.Tests.Api
             if (!started.Wait(TimeSpan.FromSeconds(60)) || started.Result == null)
                 throw new InvalidOperationException("The API server stand-in did not start: " + exe);
             Url = "http://127.0.0.1:" + port;
+        }
+
+        /// <summary>A port on 127.0.0.1 that no one listens on.</summary>
+        internal static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         internal static string BuiltServerDirectory

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -15,6 +14,7 @@ using Sollavo.TalvelixRtdServer;
 using SollavoTalvelix.Tests.ClientCommon;
 using SollavoTalvelix.Tests.Rtd;
 using Xunit;
+using SollavoTalvelix.Tests.Api;
 
 namespace SollavoTalvelix.Tests.Pane
 {
@@ -154,10 +154,7 @@ namespace SollavoTalvelix.Tests.Pane
 
         public PageServer()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = ApiServerFixture.FreePort();
             Url = "http://127.0.0.1:" + port;
             m_listener.Prefixes.Add(Url + "/");
             m_listener.Start();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using SollavoTalvelix.Tests.Api;
 
 namespace SollavoTalvelix.Tests.Rtd
 {
@@ -20,10 +21,7 @@ namespace SollavoTalvelix.Tests.Rtd
         public Relay(string url)
         {
             m_target = new Uri(url).Port;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            m_port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            m_port = ApiServerFixture.FreePort();
             Start();
         }
 

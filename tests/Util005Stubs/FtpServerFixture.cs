@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Claims;
 using System.Threading;
 using System.Threading.Tasks;
@@ -10,6 +8,7 @@ using FubarDev.FtpServer.AccountManagement;
 using FubarDev.FtpServer.FileSystem.DotNet;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
+using SollavoTalvelix.Tests.Api;
 
 namespace SollavoTalvelix.Tests.Util005Stubs
 {
@@ -28,10 +27,7 @@ namespace SollavoTalvelix.Tests.Util005Stubs
         {
             Root = Path.Combine(Path.GetTempPath(), "util005-ftp-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Root);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            Port = ApiServerFixture.FreePort();
 
             var services = new ServiceCollection();
             services.Configure<DotNetFileSystemOptions>(o => o.RootPath = Root);

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Xml.XPath;
 using Sollavo.Util.Cache.XML;
 using Xunit;
+using SollavoTalvelix.Tests.Api;
 
 namespace SollavoTalvelix.Tests.UtilA
 {
@@ -28,10 +28,7 @@ namespace SollavoTalvelix.Tests.UtilA
 
         public XmlDataCacheTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = ApiServerFixture.FreePort();
             s_baseUrl = "http://127.0.0.1:" + port + "/";
             m_listener.Prefixes.Add(s_baseUrl);
             m_listener.Start();

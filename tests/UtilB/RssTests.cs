@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
 using Sollavo.Util.RSS;
 using Xunit;
+using SollavoTalvelix.Tests.Api;
 
 namespace SollavoTalvelix.Tests.UtilB
 {
@@ -22,10 +22,7 @@ namespace SollavoTalvelix.Tests.UtilB
         /// <summary>An HttpListener on 127.0.0.1 (a free port) that hands each request to handle.</summary>
         internal static HttpListener Serve(Action<HttpListenerContext> handle, out string baseUrl)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = ApiServerFixture.FreePort();
             baseUrl = "http://127.0.0.1:" + port + "/";
             var listener = new HttpListener();
             listener.Prefixes.Add(baseUrl);
