@@ -78,6 +78,15 @@ namespace SollavoTalvelix.Tests.ApiCommon
             var permitted = restriction.getPermittedDates(new DateRange(new DateTime(2024, 4, 20), latest));
             Assert.True(permitted.Contains(new DateTime(2024, 4, 25)));
             Assert.False(permitted.Contains(new DateTime(2024, 5, 10)));
+
+            var endOnly = new DateRestriction { NamedDateName = "LAST_MONTH_END" };      // no duration: the end date only
+            Assert.True(endOnly.isDatePermitted(new DateTime(2024, 4, 30), latest));
+            Assert.False(endOnly.isDatePermitted(new DateTime(2024, 4, 29), latest));
+            var offset = new DateRestriction { EndDateOffsetName = DateRangePeriod.ONE_WEEK, DurationName = DateRangePeriod.ONE_WEEK };
+            latest = new DateTime(2024, 3, 15);
+            Assert.True(offset.isDatePermitted(new DateTime(2024, 3, 1), latest));
+            Assert.True(offset.isDatePermitted(new DateTime(2024, 3, 8), latest));
+            Assert.False(offset.isDatePermitted(new DateTime(2024, 3, 11), latest));
         }
     }
 

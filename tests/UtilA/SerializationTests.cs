@@ -1,8 +1,12 @@
 using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Sollavo.Util.Exceptions;
+using Sollavo.Util.Locking;
 using Sollavo.Util.Scheduling;
 using Sollavo.Util.Serialization;
 using Xunit;
@@ -35,6 +39,20 @@ namespace SollavoTalvelix.Tests.UtilA
             Assert.Equal(new DateTime(2020, 1, 5), JsonConvert.DeserializeObject<DateTime>(day, dates));
             Assert.Equal("\"2020-01-05T17:30:00\"", JsonConvert.SerializeObject(job.Due, dates));
             Assert.Throws<Exception>(() => JsonConvert.DeserializeObject<DateTime>("\"2020-01-05\"", dates));
+        }
+
+        [Fact]
+        public void ServiceExceptionsCrossBinaryFormatter()
+        {
+            foreach (ServiceException sent in new ServiceException[] { new UserVisibleException("Try later"), new LockingException("quote") })
+            {
+                var stream = new MemoryStream();
+                new BinaryFormatter().Serialize(stream, sent);
+                stream.Position = 0;
+                var back = (ServiceException)new BinaryFormatter().Deserialize(stream);
+                Assert.Equal(sent.Message, back.Message);
+                Assert.True(back.IsClientFriendly);
+            }
         }
 
         [Fact]

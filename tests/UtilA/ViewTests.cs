@@ -74,6 +74,10 @@ namespace SollavoTalvelix.Tests.UtilA
 
             Assert.True(grid.removeLayoutable(wide));
             Assert.True(grid.canAddLayoutable(d));
+
+            var cells = new GridPanelLayoutConfig { Name = "cells", Width = 800, Height = 400, Rows = 2, Cols = 2 }.PanelLayout;
+            cells.addLayoutable(new PanelConfig("Z1", 0, 0));                 // width 0: one cell each
+            Assert.Equal(new GridPosition(0, 1), cells.addLayoutable(new PanelConfig("Z2", 0, 0), new GridPosition(0, 0)));
         }
     }
 }

@@ -87,6 +87,32 @@ namespace SollavoTalvelix.Tests.UtilB
             Assert.Equal(File.GetLastWriteTime(b), XmlMergeHelper.GetLastWriteTime(merge));
         }
 
+        public class MergedFeeds : Config
+        {
+            public class Feed { [System.Xml.Serialization.XmlAttribute] public string name; }
+            public System.Collections.Generic.List<Feed> Feeds = new System.Collections.Generic.List<Feed>();
+            public MergedFeeds() { }
+            public MergedFeeds(string dir) : base(dir, "feeds.xml", true) { }
+            public static MergedFeeds check(MergedFeeds feeds) { return (MergedFeeds)checkInstance(feeds); }
+            public string Names { get { return string.Join(",", Feeds.ConvertAll(f => f.name)); } }
+        }
+
+        [Fact]
+        public void MergeFormatConfigReloadsWhenAMergedPartOrTheMergeFileChanges()
+        {
+            const string MERGE = "<MergedFeeds><ReloadDelay>0</ReloadDelay><MergeElement name='Feeds' key='name'/><MergeFile name='fx.xml'/></MergedFeeds>";
+            write("feeds.xml", MERGE, 30);
+            write("fx.xml", "<X><Feeds><Feed name='fx'/></Feeds></X>", 20);
+            var feeds = (MergedFeeds)new MergedFeeds(m_dir).load();
+            Assert.Equal("fx", feeds.Names);
+            write("fx.xml", "<X><Feeds><Feed name='fx'/><Feed name='rates'/></Feeds></X>", 10);
+            feeds = MergedFeeds.check(feeds);
+            Assert.Equal("fx,rates", feeds.Names);
+            write("feeds.xml", MERGE.Replace("<ReloadDelay>0", "<ReloadDelay>1"));
+            feeds = MergedFeeds.check(feeds);
+            Assert.Equal(new object[] { 1, "fx,rates" }, new object[] { feeds.ReloadDelay, feeds.Names });
+        }
+
         [Fact]
         public void EnvironmentIdentificationIsSearchedUpToTheTopDirectory()
         {

@@ -107,18 +107,18 @@ namespace Sollavo.TalvelixApiCommon.DataModel
         private DateRange getRange(DateTime latestDate)
         {
             DateTime endDate = latestDate;
-            DateTime startDate = latestDate;
             if (m_namedEndDate == NamedDate.NONE)
             {
                 if (m_endDateOffsetPeriod != null)
                 {
-                    endDate = m_endDateOffsetPeriod.getToDateRange(latestDate, false).To;
+                    endDate = m_endDateOffsetPeriod.getToDateRange(latestDate, true).From;
                 }
             }
             else
             {
                 endDate = getNamedDate(m_namedEndDate, latestDate);
             }
+            DateTime startDate = endDate;
             if (m_duration != null)
             {
                 startDate = getBusinessDate(m_duration.getToDateRange(endDate, false).From);

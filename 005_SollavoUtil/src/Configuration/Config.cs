@@ -201,6 +201,7 @@ namespace Sollavo.Util.Configuration
 			config.TimeStamp = lastModified;
 			config.FullFileName = m_fullFileName;
 			config.Uri = m_uri;
+			config.IsMergeFileFormat = IsMergeFileFormat;
 			return config;
 		}
 

@@ -302,7 +302,7 @@ namespace Sollavo.Util.Exceptions
 		/// <param name="info">The serialization information. This will contain the
 		/// property names and value types to pass to the constructor.</param>
 		/// <param name="context">The streaming context. <seealso cref="System.Runtime.Serialization.StreamingContext"/></param>
-		public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+		public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
 		{
 			// Written under the same key the serialization constructor reads.
 			info.AddValue("m_message", m_message);

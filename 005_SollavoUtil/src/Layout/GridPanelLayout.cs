@@ -428,7 +428,7 @@ namespace Sollavo.Util.Layout
 			int rowIndex = startPosition.Row;
 			int colIndex = startPosition.Col;
 
-			Size layoutableSize = layoutable.getPreferredSize();
+			Size layoutableSize = getPreferredLayoutableSize(layoutable);
 			
 			int requiredRows = 1;
 			int requiredCols = getRequiredCols( layoutableSize.Width );
@@ -567,7 +567,7 @@ namespace Sollavo.Util.Layout
 
 		private GridArea getRequiredGridArea(GridPosition atPos, ILayoutable layoutable)
 		{
-			int cols = getRequiredCols(layoutable.getPreferredSize().Width);
+			int cols = getRequiredCols(getPreferredLayoutableSize(layoutable).Width);
 			return new GridArea( atPos, 1, cols);
 		}
 

@@ -13,6 +13,11 @@ namespace Sollavo.Util.Locking
 		{
 		}
 
+		protected LockingException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+			: base(info, context)
+		{
+		}
+
 		/// <summary>
 		/// Keeps the user-facing text separate from the diagnostic one. lockObject must not be
 		/// null, because its ToString() is called here.
