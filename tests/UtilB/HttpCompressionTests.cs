@@ -24,6 +24,8 @@ namespace SollavoTalvelix.Tests.UtilB
             AuthenticationMode mode = AuthenticationHelper.GetAuthenticationMode(this);
             if (Request.QueryString["set"] != null)
                 AuthenticationHelper.SetAuthenticationModeCookie(this, (AuthenticationMode)Enum.Parse(typeof(AuthenticationMode), Request.QueryString["set"]));
+            if (Request.QueryString["fail"] != null)
+                Response.StatusCode = 500;
             Response.Write("mode=" + mode + ";body=" + new StreamReader(Request.InputStream).ReadToEnd() + ";" + new string('x', 2000));
         }
     }
@@ -187,6 +189,10 @@ namespace SollavoTalvelix.Tests.UtilB
                     body.Write(Encoding.ASCII.GetBytes("<getData/>"), 0, 10);
                 using (var response = client.GetResponse())
                     Assert.StartsWith("mode=WELMEDEX_AS;body=<getData/>;xxx", read(response.GetResponseStream()));
+                request = (HttpWebRequest)WebRequest.Create(url + "echo.aspx?fail=1");
+                request.Headers["Accept-Encoding"] = "gzip";
+                var failed = Assert.Throws<WebException>(() => new HttpWebRequestCompressed(request).GetResponse());   // the error's body too
+                Assert.StartsWith("mode=WELMEDEX_AS;body=;xxx", read(failed.Response.GetResponseStream()));
             }
         }
 

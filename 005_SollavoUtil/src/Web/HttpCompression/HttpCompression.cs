@@ -59,10 +59,26 @@ namespace Sollavo.Util.Web.HttpCompression
         public override IAsyncResult BeginGetRequestStream(AsyncCallback callback, object state) { return m_request.BeginGetRequestStream(callback, state); }
         public override Stream EndGetRequestStream(IAsyncResult asyncResult) { return m_request.EndGetRequestStream(asyncResult); }
 
-        public override WebResponse GetResponse() { return new Response((HttpWebResponse)m_request.GetResponse()); }
+        public override WebResponse GetResponse() { return decompressed(() => m_request.GetResponse()); }
         public override IAsyncResult BeginGetResponse(AsyncCallback callback, object state) { return m_request.BeginGetResponse(callback, state); }
-        public override WebResponse EndGetResponse(IAsyncResult asyncResult) { return new Response((HttpWebResponse)m_request.EndGetResponse(asyncResult)); }
+        public override WebResponse EndGetResponse(IAsyncResult asyncResult) { return decompressed(() => m_request.EndGetResponse(asyncResult)); }
         public override void Abort() { m_request.Abort(); }
+
+        /// <summary>
+        /// The response, or an error's response (a SOAP fault comes with status 500), with its
+        /// body decompressed.
+        /// </summary>
+        private static WebResponse decompressed(Func<WebResponse> getResponse)
+        {
+            try
+            {
+                return new Response((HttpWebResponse)getResponse());
+            }
+            catch (WebException ex) when (ex.Response is HttpWebResponse)
+            {
+                throw new WebException(ex.Message, ex, ex.Status, new Response((HttpWebResponse)ex.Response));
+            }
+        }
 
         private class Response : WebResponse
         {
