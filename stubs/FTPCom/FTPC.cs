@@ -109,11 +109,21 @@ namespace FTPCom
             Raise(ConnectionTerminated, new FTPEventArgs());
         }
 
-        /// <summary>The size from the last listing, else from the server.</summary>
+        /// <summary>The size from the last listing, else from the server; 0 for a file the server
+        /// does not have (a transfer of it fails through Error).</summary>
         public int GetFileSize(string fileName)
         {
             FtpEntry entry = Listed(fileName);
-            return (int)(entry != null ? entry.Size : m_site.Size(fileName));
+            if (entry != null)
+                return (int)entry.Size;
+            try
+            {
+                return (int)m_site.Size(fileName);
+            }
+            catch (System.Net.WebException)
+            {
+                return 0;
+            }
         }
 
         /// <summary>The date from the last listing, else from the server.</summary>

@@ -75,6 +75,8 @@ namespace SollavoTalvelix.Tests.Util005Stubs
             Assert.Equal(m_content.Length, client.getFileSize("client.dat"));
             Assert.True(client.downloadFile("client.dat", "back.dat"));
             Assert.Equal(m_content, File.ReadAllBytes(Path.Combine(m_local, "back.dat")));
+            Assert.False(client.downloadFile("missing.dat"));
+            Assert.True(client.InError);
             Assert.True(client.disconnect());
         }
 
