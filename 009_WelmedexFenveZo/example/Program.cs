@@ -15,20 +15,29 @@ namespace Welmedex.FenveZo.Example
     {
         public static int Main(string[] args)
         {
-            if (args.Length == 2)
-            {
-                var registry = new RegistryHelper();
-                registry.UserName = args[0];
-                registry.PasswordHash = new ApiClient(RtdLocalConfig.Instance.ApiUrl).validate(args[0], args[1]);
-            }
-
             bool failed = false;
             var helper = new ConnectionTestHelper();
             helper.ConnectionTestStart += (sender, e) => Console.WriteLine("START: " + e.Message);
             helper.ConnectionTestFail += (sender, e) => { failed = true; Console.WriteLine("FAIL: " + e.Message); };
             helper.ConnectionTestEnd += (sender, e) => Console.WriteLine("END: " + e.Message);
 
-            helper.RunSimpleTest();
+            if (args.Length == 2)
+            {
+                try
+                {
+                    var registry = new RegistryHelper();
+                    registry.UserName = args[0];
+                    registry.PasswordHash = new ApiClient(RtdLocalConfig.Instance.ApiUrl).validate(args[0], args[1]);
+                }
+                catch (Exception ex)
+                {
+                    failed = true;
+                    Console.WriteLine("FAIL: " + ex.Message);
+                }
+            }
+
+            if (!failed)
+                helper.RunSimpleTest();
             if (!failed)
                 helper.RunTest();
 
