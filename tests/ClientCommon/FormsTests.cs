@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Sollavo.TalvelixApiCommon.Exceptions;
@@ -96,12 +98,17 @@ namespace SollavoTalvelix.Tests.ClientCommon
             using (var box = new SuppressableMessageBox("Download?", "Toolkit", MessageHelper.SuppressableMessages.UpgradeAvailable,
                 SuppressableMessageBoxButtons.YesNo, 0))
             {
+                Rectangle[] shown = null;
                 box.Shown += (s, e) =>
                 {
+                    shown = new[] { "lblMessage", "chkDontShowAgain", "btnYes", "btnNo" }.Select(name =>
+                        box.RectangleToClient(Find<Control>(box, name).RectangleToScreen(Find<Control>(box, name).ClientRectangle))).ToArray();
                     Find<CheckBox>(box, "chkDontShowAgain").Checked = true;
                     Click(box, "btnNo");
                 };
                 Assert.Equal(DialogResult.No, box.ShowDialog());
+                Assert.All(shown, bounds => Assert.True(box.ClientRectangle.Contains(bounds)));        // all in view, none over another
+                Assert.True(shown[0].Bottom <= shown[1].Top && shown[1].Bottom <= shown[2].Top && shown[2].Right <= shown[3].Left);
             }
 
             Preferences.initConfig(null);   // read back from the saved file

@@ -73,48 +73,61 @@ namespace Sollavo.TalvelixClientCommon.Forms
         private Label lblMessage;
         private CheckBox chkDontShowAgain;
         private FlowLayoutPanel pnlButtons;
+        private FlowLayoutPanel pnlContent;
         private Timer tmrTimeOut;
 
+        /// <summary>
+        /// The message, the box and the buttons one under the other in a panel that sizes the
+        /// form; the buttons keep to the right.
+        /// </summary>
         private void InitializeComponent()
         {
             this.lblMessage = new Label();
             this.chkDontShowAgain = new CheckBox();
             this.pnlButtons = new FlowLayoutPanel();
+            this.pnlContent = new FlowLayoutPanel();
             this.tmrTimeOut = new Timer();
+            this.pnlContent.SuspendLayout();
             this.SuspendLayout();
 
             this.lblMessage.AutoSize = true;
-            this.lblMessage.Location = new Point(12, 12);
+            this.lblMessage.Margin = new Padding(12);
             this.lblMessage.MaximumSize = new Size(400, 0);
             this.lblMessage.MinimumSize = new Size(300, 40);
             this.lblMessage.Name = "lblMessage";
 
             this.chkDontShowAgain.AutoSize = true;
-            this.chkDontShowAgain.Dock = DockStyle.Bottom;
+            this.chkDontShowAgain.Margin = new Padding(12, 0, 12, 0);
             this.chkDontShowAgain.Name = "chkDontShowAgain";
-            this.chkDontShowAgain.Padding = new Padding(12, 0, 0, 0);
             this.chkDontShowAgain.Text = "Do not show this message again";
 
+            this.pnlButtons.Anchor = AnchorStyles.Right;
             this.pnlButtons.AutoSize = true;
-            this.pnlButtons.Dock = DockStyle.Bottom;
             this.pnlButtons.FlowDirection = FlowDirection.RightToLeft;
             this.pnlButtons.Name = "pnlButtons";
             this.pnlButtons.Padding = new Padding(6);
+
+            this.pnlContent.AutoSize = true;
+            this.pnlContent.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            this.pnlContent.FlowDirection = FlowDirection.TopDown;
+            this.pnlContent.WrapContents = false;
+            this.pnlContent.Name = "pnlContent";
+            this.pnlContent.Controls.Add(this.lblMessage);
+            this.pnlContent.Controls.Add(this.chkDontShowAgain);
+            this.pnlContent.Controls.Add(this.pnlButtons);
 
             this.tmrTimeOut.Tick += new EventHandler(this.tmrTimeOut_Tick);
 
             this.AutoSize = true;
             this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            this.Controls.Add(this.lblMessage);
-            this.Controls.Add(this.chkDontShowAgain);
-            this.Controls.Add(this.pnlButtons);
+            this.Controls.Add(this.pnlContent);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "SuppressableMessageBox";
-            this.Padding = new Padding(0, 0, 12, 0);
             this.ShowInTaskbar = false;
             this.StartPosition = FormStartPosition.CenterScreen;
+            this.pnlContent.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
