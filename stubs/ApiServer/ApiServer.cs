@@ -487,7 +487,7 @@ namespace Sollavo.ApiServer
                             field.Errors.Add(ApiErrors.ERROR_CODE_INVALID_FIELD);
                         else if (!hasCategory(granted, property.Category))
                             field.Errors.Add(ApiErrors.ERROR_CODE_NO_PERMISSION);
-                        else if (!String.IsNullOrEmpty(field.Modifier) && !property.supportsModifier(field.Modifier))
+                        else if (!String.IsNullOrEmpty(field.Modifier) && !property.supportsModifier(field.Modifier.Split(':')[0].Trim()))   // "NAME: value"
                             field.Errors.Add(ApiErrors.ERROR_CODE_INVALID_MODIFIER);
                         else if (!provider.isPropertySupported(property))
                             field.Errors.Add(ApiErrors.ERROR_CODE_INAPPLICABLE_FIELD);

@@ -16,6 +16,11 @@ namespace ExcelHost
         [STAThread]
         public static void Main()
         {
+            // Windows' interface font as Excel has it (fonts.conf): Debian's stand-in for it,
+            // DejaVu Sans, is wider and taller, so Mono rescales the pane and leaves out the text
+            // of its 21-pixel buttons.
+            if (Environment.GetEnvironmentVariable("FONTCONFIG_FILE") == null)
+                Environment.SetEnvironmentVariable("FONTCONFIG_FILE", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fonts.conf"));
             Application.EnableVisualStyles();
             HostWindow window = new HostWindow();
             // The window's thread keeps its WinForms context; a dialog shown on a pool thread (the

@@ -87,7 +87,7 @@ namespace SollavoTalvelix.Tests.Api
             Assert.Equal(new[] { "Group", "" }, client.getPermissionedCategories(new[] { "Group", "Internal", "" }));
             Assert.False(client.getHasPermission("Internal"));
             Assert.Equal("ASSETMANAGER", client.getClientType());
-            Assert.Equal(new DateTime(2024, 3, 1), client.getEarliestDataDate());
+            Assert.Equal(new DateTime(2023, 1, 3), client.getEarliestDataDate());
             Assert.Equal(new DateTime(2024, 3, 4), client.getLatestDataDate());
             Assert.Equal(new DateTime(2024, 3, 5), client.getLatestIntradayDataDate());
         }

@@ -114,6 +114,72 @@ namespace SollavoTalvelix.Tests.Pane
         }
 
         /// <summary>
+        /// The advanced panel as a user drives it: choosing Price shows the Date option's panel;
+        /// Single Date 2024-03-01 writes the dated formula and the cell shows that day's price;
+        /// selecting the dated cell again loads its date back; the Modifier option (Price Type:
+        /// High) and the Filter option on Volume (Trading Venue: Dark) land in the formulas and the
+        /// cells show the stand-in's values for them.
+        /// </summary>
+        [Fact]
+        public void Advanced_options_put_a_date_a_modifier_and_a_filter_into_the_formula_and_a_dated_cell_loads_its_date()
+        {
+            using (new Dialogs())
+            using (var host = PaneHost.LoggedIn(m_api))
+            {
+                var sheet = (Excel.Worksheet)host.Window.App.ActiveSheet;
+                var methods = host.Get<ComboBox>("cmbFunctions");
+                methods.SelectedItem = methods.Items.Cast<ApiMethodDefinition>().Single(m => m.MethodName == "GroupData");
+                var fields = host.Get<TreeViewEx>("tvFields");
+                var advanced = host.Get<CollapsiblePanel>("pnlAdvancedOptions");
+                advanced.ShowPanel = true;                                          // the Advanced Options link
+                fields.Tree.SelectedNode = PaneHost.Nodes(fields.Tree.Nodes).Single(n => n.Text == "Price");
+                host.Get<ComboIdentifierControl>("ctlInstrumentId").Identifier = "HRBF";
+                var options = field<ComboBox>(advanced, "cmbOptions");
+                Assert.True(PaneHost.Until(() => options.Enabled));
+                Assert.True(field<Panel>(advanced, "pnlDateOptions").Visible);
+
+                advanced.radSingleDate.PerformClick();
+                Assert.True(PaneHost.Until(() => advanced.dtSingleDate.Enabled));
+                advanced.dtSingleDate.Value = new DateTime(2024, 3, 1);
+                var getResults = host.Get<Button>("btnCalculate");
+                getResults.PerformClick();
+                Assert.Equal("=dxg(\"ANY=HRBF\",\"GroupData.Instrument.Price\",\"Mar 01 2024\")", sheet.Cells[1, 1].Formula);
+                Assert.True(PaneHost.Until(() => sheet.Cells[1, 1].Value2 is double));
+                Assert.Equal(4.12 / 0.7915, (double)sheet.Cells[1, 1].Value2, 6);
+
+                advanced.radLatestDate.PerformClick();
+                sheet.Cells[3, 3].Select();
+                sheet.Cells[1, 1].Select();
+                Assert.True(advanced.radSingleDate.Checked);
+                Assert.Equal(new DateTime(2024, 3, 1), advanced.dtSingleDate.Value.Date);
+
+                advanced.radLatestDate.PerformClick();
+                options.SelectedItem = options.Items.Cast<object>().Single(o => o.ToString() == "Modifier");
+                Assert.True(field<Panel>(advanced, "pnlModifierOptions").Visible);
+                advanced.cmbModifierType.SelectedIndex = 1;                       // Price Type
+                advanced.cmbModifierValue.SelectedItem = "High";
+                sheet.Cells[2, 1].Select();
+                Assert.True(PaneHost.Until(() => advanced.cmbModifierValue.Enabled && field<Control>(advanced, "btnModifierReference").Enabled));
+                getResults.PerformClick();
+                Assert.Equal("=dxg(\"ANY=HRBF\",\"GroupData.Instrument.Price\",,\"PRICETYPE: High\")", sheet.Cells[2, 1].Formula);
+                Assert.True(PaneHost.Until(() => sheet.Cells[2, 1].Value2 is double));
+                Assert.Equal(4.22 / 0.7880, (double)sheet.Cells[2, 1].Value2, 6);
+
+                fields.Tree.SelectedNode = PaneHost.Nodes(fields.Tree.Nodes).Single(n => n.Text == "Volume");
+                options.SelectedItem = options.Items.Cast<object>().Single(o => o.ToString() == "Filter");
+                advanced.cmbFilterType.SelectedIndex = 0;                         // Trading Venue
+                advanced.cmbFilterValue.SelectedItem = "Dark";
+                Assert.True(PaneHost.Until(() => field<Button>(advanced, "btnAddToFilter").Enabled));
+                field<Button>(advanced, "btnAddToFilter").PerformClick();
+                sheet.Cells[3, 1].Select();
+                Assert.True(PaneHost.Until(() => field<ListBox>(advanced, "lstFilter").Enabled && field<Control>(advanced, "btnFilterReference").Enabled));
+                getResults.PerformClick();
+                Assert.Equal("=dxg(\"ANY=HRBF\",\"GroupData.Instrument.Volume\",,,\"VENUE: Dark\")", sheet.Cells[3, 1].Formula);
+                Assert.True(PaneHost.Until(() => 165000.0.Equals(sheet.Cells[3, 1].Value2)));
+            }
+        }
+
+        /// <summary>
         /// Most Traded (ranked instruments) chosen, a market typed and the split button's ranged
         /// result picked: Get Results writes a block of ranks 1 to 3 down from the active cell,
         /// and the cells show Europe's instruments by volume, the third rank none.

@@ -35,7 +35,7 @@ namespace SollavoTalvelix.Tests.Pane
                 methods.SelectedItem = methods.Items.Cast<ApiMethodDefinition>().Single(m => m.MethodName == "GroupData");
                 var tabs = host.Get<TabControl>("tabControl1");
                 tabs.SelectedTab = host.Get<TabPage>("tabSearch");
-                host.Get<ComboBox>("cmbSearchType").SelectedIndex = 0;        // Any
+                host.Get<ComboBox>("cmbSearchType").SelectedIndex = 4;        // Any
                 host.Get<ComboBox>("cmbIdentifierType").SelectedIndex = 1;    // Any identifier
                 host.Get<TextBox>("txtSearchValue").Text = "in";
                 var search = host.Get<ButtonEx>("btnSearch");

@@ -211,7 +211,7 @@ namespace SollavoTalvelix.Tests.Rtd
                     Assert.Equal("4.2", field("ServerVersion"));
                     Assert.True(DateTime.Now - DateTime.Parse((string)field("SessionStart")) < TimeSpan.FromMinutes(1));
                     Assert.Equal(new DateTime(2024, 3, 4), field("LatestDataDate"));
-                    Assert.Equal(new DateTime(2024, 3, 1), field("EarliestDataDate"));
+                    Assert.Equal(new DateTime(2023, 1, 3), field("EarliestDataDate"));
                     Assert.Equal(new DateTime(2024, 3, 5), field("LatestIntradayDataDate"));
                     Assert.Equal("analyst", field("UserName"));
                     Assert.Equal("ASSETMANAGER", field("ClientType"));

@@ -177,10 +177,7 @@ namespace Sollavo.TalvelixComAddin.Controls
                     this.RefreshItem( this.SelectedIndex );
                 }
             }
-            else
-            {
-                base.OnSelectedIndexChanged( e );
-            }
+            base.OnSelectedIndexChanged( e );
         }
         #endregion
 
