@@ -96,6 +96,13 @@ namespace SollavoTalvelix.Tests.Pane
             Application.DoEvents();
         }
 
+        /// <summary>Chooses the Query tab's source, the method of this name.</summary>
+        public void ChooseMethod(string methodName)
+        {
+            var methods = Get<ComboBox>("cmbFunctions");
+            methods.SelectedItem = methods.Items.Cast<Sollavo.TalvelixApiCommon.DataModel.ApiMethodDefinition>().Single(m => m.MethodName == methodName);
+        }
+
         public string[] Tabs
         {
             get { return Get<TabControl>("tabControl1").TabPages.Cast<TabPage>().Select(t => t.Text).ToArray(); }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using Sollavo.TalvelixApiCommon.DataModel;
 using Sollavo.TalvelixClientCommon.DataModel;
 using Sollavo.TalvelixComAddin.Controls;
 using SollavoTalvelix.Tests.Rtd;
@@ -55,8 +54,7 @@ namespace SollavoTalvelix.Tests.Pane
             using (var host = PaneHost.LoggedIn(m_api))
             {
                 var sheet = (Excel.Worksheet)host.Window.App.ActiveSheet;
-                var methods = host.Get<ComboBox>("cmbFunctions");
-                methods.SelectedItem = methods.Items.Cast<ApiMethodDefinition>().Single(m => m.MethodName == "GroupData");
+                host.ChooseMethod("GroupData");
                 var fields = host.Get<TreeViewEx>("tvFields");
                 field<TextBox>(fields, "txtSearch").Text = "pri";
                 Application.DoEvents();
@@ -127,8 +125,7 @@ namespace SollavoTalvelix.Tests.Pane
             using (var host = PaneHost.LoggedIn(m_api))
             {
                 var sheet = (Excel.Worksheet)host.Window.App.ActiveSheet;
-                var methods = host.Get<ComboBox>("cmbFunctions");
-                methods.SelectedItem = methods.Items.Cast<ApiMethodDefinition>().Single(m => m.MethodName == "GroupData");
+                host.ChooseMethod("GroupData");
                 var fields = host.Get<TreeViewEx>("tvFields");
                 var advanced = host.Get<CollapsiblePanel>("pnlAdvancedOptions");
                 advanced.ShowPanel = true;                                          // the Advanced Options link
@@ -191,8 +188,7 @@ namespace SollavoTalvelix.Tests.Pane
             using (var host = PaneHost.LoggedIn(m_api))
             {
                 var sheet = (Excel.Worksheet)host.Window.App.ActiveSheet;
-                var methods = host.Get<ComboBox>("cmbFunctions");
-                methods.SelectedItem = methods.Items.Cast<ApiMethodDefinition>().Single(m => m.MethodName == "GroupData");
+                host.ChooseMethod("GroupData");
                 var fields = host.Get<TreeViewEx>("tvFields");
                 var mostTraded = PaneHost.Nodes(fields.Tree.Nodes).Single(n => n.Text == "Most Traded");
                 fields.Tree.SelectedNode = PaneHost.Nodes(mostTraded.Nodes).Single(n => n.Text == "Instrument Name");

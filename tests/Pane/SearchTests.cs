@@ -1,7 +1,6 @@
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using Sollavo.TalvelixApiCommon.DataModel;
 using Sollavo.TalvelixComAddin;
 using Sollavo.TalvelixComAddin.Controls;
 using SollavoTalvelix.Tests.Rtd;
@@ -31,8 +30,7 @@ namespace SollavoTalvelix.Tests.Pane
             using (new Dialogs())
             using (var host = PaneHost.LoggedIn(m_api))
             {
-                var methods = host.Get<ComboBox>("cmbFunctions");
-                methods.SelectedItem = methods.Items.Cast<ApiMethodDefinition>().Single(m => m.MethodName == "GroupData");
+                host.ChooseMethod("GroupData");
                 var tabs = host.Get<TabControl>("tabControl1");
                 tabs.SelectedTab = host.Get<TabPage>("tabSearch");
                 host.Get<ComboBox>("cmbSearchType").SelectedIndex = 4;        // Any

@@ -61,8 +61,7 @@ namespace SollavoTalvelix.Tests.Pane
             }))
             using (var host = PaneHost.LoggedIn(m_api))
             {
-                var methods = host.Get<ComboBox>("cmbFunctions");
-                methods.SelectedItem = methods.Items.Cast<ApiMethodDefinition>().Single(m => m.MethodName == "Pending");
+                host.ChooseMethod("Pending");
                 var fields = host.Get<TreeViewEx>("tvFields");
                 fields.Tree.SelectedNode = PaneHost.Nodes(fields.Tree.Nodes).Single(n => n.Text == "Pending Volume");
                 var id = host.Get<ComboIdentifierControl>("comboGenericIdentifier");
