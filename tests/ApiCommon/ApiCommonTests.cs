@@ -78,6 +78,8 @@ namespace SollavoTalvelix.Tests.ApiCommon
             var permitted = restriction.getPermittedDates(new DateRange(new DateTime(2024, 4, 20), latest));
             Assert.True(permitted.Contains(new DateTime(2024, 4, 25)));
             Assert.False(permitted.Contains(new DateTime(2024, 5, 10)));
+            // 5-15 Mar: last month end is 29 Feb, before the asked range.
+            Assert.Empty(restriction.getPermittedDates(new DateRange(new DateTime(2024, 3, 5), new DateTime(2024, 3, 15))));
 
             var endOnly = new DateRestriction { NamedDateName = "LAST_MONTH_END" };      // no duration: the end date only
             Assert.True(endOnly.isDatePermitted(new DateTime(2024, 4, 30), latest));

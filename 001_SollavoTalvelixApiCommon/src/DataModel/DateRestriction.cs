@@ -148,7 +148,11 @@ namespace Sollavo.TalvelixApiCommon.DataModel
         {
             checkLatestDate(range.To);
             DateRangeSet set = new DateRangeSet();
-            set.Add(DateRange.Intersection(range, m_dateRange), true);
+            DateRange common = DateRange.Intersection(range, m_dateRange);
+            if (common != null)
+            {
+                set.Add(common, true);
+            }
             return set;
         }
     }
