@@ -25,9 +25,10 @@ namespace Welmedex.FenveZo.Example
             {
                 try
                 {
+                    string hash = new ApiClient(RtdLocalConfig.Instance.ApiUrl).validate(args[0], args[1]);
                     var registry = new RegistryHelper();
                     registry.UserName = args[0];
-                    registry.PasswordHash = new ApiClient(RtdLocalConfig.Instance.ApiUrl).validate(args[0], args[1]);
+                    registry.PasswordHash = hash;
                 }
                 catch (Exception ex)
                 {
