@@ -45,8 +45,8 @@ namespace Sollavo.Util.Layout
 		}
 
 		/// <summary>
-		/// 0 means "use the grid cell size" in getPreferredLayoutableSize. The search for free
-		/// cells, however, treats a width of 0 as needing 0 columns.
+		/// 0 means "use the grid cell size" in getPreferredLayoutableSize, which the search for
+		/// free cells uses too.
 		/// </summary>
 		[XmlAttribute("Width")]
 		public virtual int Width
