@@ -1630,14 +1630,14 @@ namespace Sollavo.TalvelixComAddin
         #endregion
 
         /// <summary>
-        /// Scales the form and all nested controls by DpiX/100. For example, 120 DPI gives 1.2, so
-        /// a 500 px wide form becomes 600 px.
+        /// Scales the form and all nested controls by DpiX/96. For example, 120 DPI gives 1.25, so
+        /// a 500 px wide form becomes 625 px.
         /// </summary>
         public static void ScaleControls(Form form)
         {
             form.SuspendLayout();
 
-            var scaleFactor = form.CreateGraphics().DpiX / 100f;
+            var scaleFactor = form.CreateGraphics().DpiX / 96f;
 
             // ClientSize is set from the outer Width and Height, so the border size is scaled into
             // the client area.

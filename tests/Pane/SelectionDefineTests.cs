@@ -49,14 +49,18 @@ namespace SollavoTalvelix.Tests.Pane
 
         /// <summary>The Define button beside the identifier of a generic field opens
         /// GenericDataIdentifierForm with that identifier; what is typed there comes back into the
-        /// box.</summary>
+        /// box. Its labels, once scaled, still hold a whole line (Mono draws none of a shorter one).</summary>
         [Fact]
         public void Define_opens_the_identifier_form_and_takes_its_identifier()
         {
+            string[] shortLabels = null;
             using (new Dialogs((form, message) =>
             {
                 if (form.Name == "GenericDataIdentifierForm")
+                {
                     all(form).OfType<TextBox>().Single(t => t.Text == "NWMT").Text = "HRBF";
+                    shortLabels = all(form).OfType<Label>().Where(l => l.Height < l.Font.Height).Select(l => l.Text).ToArray();
+                }
                 return null;
             }))
             using (var host = PaneHost.LoggedIn(m_api))
@@ -70,6 +74,7 @@ namespace SollavoTalvelix.Tests.Pane
                 host.Get<Button>("buttonGenericIdentifierDefine").PerformClick();
                 Assert.Equal("TICKER=HRBF", id.Identifier);
             }
+            Assert.Empty(shortLabels);
         }
     }
 }
