@@ -100,10 +100,14 @@ namespace Sollavo.TalvelixApiCommon
         {
             string appDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), productDisplayName);
             string fieldConfigBinPath = Path.Combine(appDir, BINARY_FILENAME);
-            // This placeholder is replaced on the next line, and addAutoProperties is not run on
-            // the cached path.
+            // This placeholder is replaced once the cached config has been parsed.
             Instance = new FieldConfig(appDir);
-            Instance = Sollavo.Util.Serialization.ObjectXmlSerializationHelper<FieldConfig>.loadFromString(getConfigXmlFromLocalFile(fieldConfigBinPath));
+            var config = Sollavo.Util.Serialization.ObjectXmlSerializationHelper<FieldConfig>.loadFromString(getConfigXmlFromLocalFile(fieldConfigBinPath));
+            if (config != null)
+            {
+                config.addAutoProperties();
+            }
+            Instance = config;
         }
 
         // Overloaded function for setting up proxy
@@ -122,7 +126,12 @@ namespace Sollavo.TalvelixApiCommon
         {
             string fieldConfigURL = apiUrl + "/TalvelixApi/field_config.aspx";
             string xml = getConfigXmlFromUrl(fieldConfigURL, enableHttpCompression, enableLanOverride, proxy, cookieContainer);
-            Instance = ObjectXmlSerializationHelper<FieldConfig>.loadFromString(xml);
+            var config = ObjectXmlSerializationHelper<FieldConfig>.loadFromString(xml);
+            if (config != null)
+            {
+                config.addAutoProperties();
+            }
+            Instance = config;
             var result = true;
             // Saving happens after parsing so a config that fails to parse is never cached.
             saveConfig(xml, productDisplayName);
