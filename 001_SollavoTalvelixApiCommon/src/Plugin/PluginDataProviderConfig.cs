@@ -128,13 +128,19 @@ namespace Sollavo.TalvelixApiCommon.Plugin
                         // PluginAttribute gives.
                         if (!String.IsNullOrEmpty(existingProviderFactory.Metadata.Version))
                         {
-                            Version.TryParse(existingProviderFactory.Metadata.Version, out existingVersion);
+                            if (!Version.TryParse(existingProviderFactory.Metadata.Version, out existingVersion))
+                            {
+                                existingVersion = new Version("0.1");
+                            }
                         }
 
                         Version newVersion = new Version("0.1");
                         if (!String.IsNullOrEmpty(providerFactory.Metadata.Version))
                         {
-                            Version.TryParse(providerFactory.Metadata.Version, out newVersion);
+                            if (!Version.TryParse(providerFactory.Metadata.Version, out newVersion))
+                            {
+                                newVersion = new Version("0.1");
+                            }
                         }
 
                         if (newVersion > existingVersion)
@@ -167,9 +173,10 @@ namespace Sollavo.TalvelixApiCommon.Plugin
             AggregateCatalog catalog = new AggregateCatalog();
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(PluginDataProviderConfig).Assembly));
 
-            DirectoryCatalog pluginDir = new DirectoryCatalog(path);
-            if (Directory.Exists(pluginDir.FullPath))
+            DirectoryCatalog pluginDir = null;
+            if (Directory.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path)))
             {
+                pluginDir = new DirectoryCatalog(path);
                 catalog.Catalogs.Add(pluginDir);
             }
 
@@ -184,6 +191,10 @@ namespace Sollavo.TalvelixApiCommon.Plugin
                 // the import) rebuilds the map.
                 s_container.ExportsChanged += (s, e) => { RefreshProviders(); };
                 RefreshProviders();
+
+                // Without a plugin folder there is nothing to watch.
+                if (pluginDir == null)
+                    return;
 
                 // setup a watcher to detect changes to the plugin directory
                 FileSystemWatcher watcher = new FileSystemWatcher(pluginDir.FullPath);
