@@ -129,12 +129,12 @@ namespace Sollavo.Util.Application
         {
             get
             {
-                // An empty or whitespace value is replaced with the virtual path plus "/", then
+                // An empty or whitespace value is replaced with the virtual path ending in a single "/", then
                 // cached in the field. Outside a hosted web app the virtual path may be null,
                 // which gives just "/".
                 if (string.IsNullOrWhiteSpace(this.m_applicationRootUrl))
                 {
-                    this.m_applicationRootUrl = HttpRuntime.AppDomainAppVirtualPath + "/";
+                    this.m_applicationRootUrl = (HttpRuntime.AppDomainAppVirtualPath ?? string.Empty).TrimEnd('/') + "/";
                 }
                 return this.m_applicationRootUrl;
             }
