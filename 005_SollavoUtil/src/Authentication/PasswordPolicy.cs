@@ -208,7 +208,7 @@ namespace Sollavo.Util.Authentication
             if (EnforceNumericsInMiddle &&
                 checkForNumbers(password, out dummy) == false)
             {
-                password = password.Insert(getRandomNumber(1, password.Length),
+                password = password.Insert(getRandomNumber(Math.Min(1, password.Length), password.Length),
                     new String(getRandomNumericalChar(), 1));
             }
 
@@ -216,7 +216,7 @@ namespace Sollavo.Util.Authentication
             if (EnforceUppercaseInMiddle &&
                 checkForUppercase(password, out dummy) == false)
             {
-                password = password.Insert(getRandomNumber(1, password.Length),
+                password = password.Insert(getRandomNumber(Math.Min(1, password.Length), password.Length),
                     new String(getRandomUppercaseChar(), 1));
             }
 
@@ -224,7 +224,7 @@ namespace Sollavo.Util.Authentication
             if (EnforceLowercaseInMiddle &&
                 checkForLowercase(password, out dummy) == false)
             {
-                password = password.Insert(getRandomNumber(1, password.Length - 1),
+                password = password.Insert(getRandomNumber(Math.Min(1, password.Length), password.Length),
                     new String(getRandomLowercaseChar(), 1));
             }
 
@@ -232,7 +232,7 @@ namespace Sollavo.Util.Authentication
             if (EnforceSpecialInMiddle &&
                 checkForSpecialCharacters(password, out dummy) == false)
             {
-                password = password.Insert(getRandomNumber(1, password.Length - 1),
+                password = password.Insert(getRandomNumber(Math.Min(1, password.Length), password.Length),
                     new String(getRandomSpecialChar(), 1));
             }
 
