@@ -55,7 +55,9 @@ namespace SollavoTalvelix.Tests.UtilA
             Assert.Equal(new[] { R(1, 7, 1, 10), R(1, 1, 1, 4) }, cut.Cast<DateRange>().ToArray());
             Assert.Equal(8, cut.Days);
             Assert.True(cut.Contains(D(1, 4)) && !cut.Contains(D(1, 5)));
-            Assert.Same(DateRangeSet.Empty, set - R(1, 1, 1, 31));
+            DateRangeSet none = set - R(1, 1, 1, 31);
+            Assert.Empty(none);
+            Assert.NotSame(DateRangeSet.Empty, none);
 
             DateRangeSet common = DateRangeSet.Intersection(cut, R(1, 3, 1, 8));
             Assert.Equal(new[] { D(1, 7), D(1, 8), D(1, 3), D(1, 4) }, common.AllDates);

@@ -35,8 +35,7 @@ namespace Sollavo.Util.BaseTypes
         #region Static member variables
 
         /// <summary>
-        /// Shared empty set, returned by the subtraction and intersection operators when nothing is
-        /// left; adding to it changes it for every holder.
+        /// Shared empty set; adding to it changes it for every holder.
         /// </summary>
         public static readonly DateRangeSet Empty = new DateRangeSet();
 
@@ -533,8 +532,8 @@ namespace Sollavo.Util.BaseTypes
 
             if (workBdr.Count == 0)
             {
-                // Hands back the shared Empty instance, not a fresh set.
-                return DateRangeSet.Empty;
+                // Hands back a fresh empty set, not the shared Empty instance.
+                return new DateRangeSet();
             }
 
             return workBdr;
@@ -568,7 +567,7 @@ namespace Sollavo.Util.BaseTypes
             }
             if (ret.Count == 0)
             {
-                return DateRangeSet.Empty;
+                return new DateRangeSet();
             }
             return ret;
         }
