@@ -129,6 +129,7 @@ namespace Sollavo.Util.Cache {
                     // Checked again under the lock, so threads that waited behind a refill do not
                     // repeat it.
                     timeSinceLastCheck = DateTime.Now - m_checkedOn;
+                    initialFill = (!m_isCached || m_filledOn == DateTime.MinValue);
                     if (initialFill || timeSinceLastCheck > new TimeSpan(0, 0, m_config.RefreshCheckInterval)) {
                         DateTime sourceUpdated = m_updateManager.getSourceUpdateDate(this);
                         if (initialFill || sourceUpdated > m_filledOn) {
