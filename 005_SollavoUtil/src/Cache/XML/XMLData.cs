@@ -156,7 +156,10 @@ namespace Sollavo.Util.Cache.XML
                         XmlSortOrder sortOrder = XmlSortOrder.Ascending;
                         if ( !string.IsNullOrEmpty(sortOrderStr))
                         {
-                            Enum.TryParse(sortOrderStr, out sortOrder);
+                            if (!Enum.TryParse(sortOrderStr, out sortOrder))
+                            {
+                                sortOrder = XmlSortOrder.Ascending;
+                            }
                         }
 
                         // A comparer from the node config takes precedence. Otherwise nodes sort
