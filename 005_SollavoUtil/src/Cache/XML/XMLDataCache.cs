@@ -323,6 +323,10 @@ namespace Sollavo.Util.Cache.XML
             XMLData data = null;
 
             XMLDataSourceConfig config = XMLDataConfig.getInstance().getXMLConfig(dataKey.Namespace);
+            if (config == null)
+            {
+                return null;
+            }
             string sourceKey = getSourceKey(config, dataKey);
             Cache m_cache = getCache(config);
 
@@ -334,9 +338,12 @@ namespace Sollavo.Util.Cache.XML
                     Key = sourceKey,
                     DataKey = dataKey
                 };
-                if (m_cache.TryGetValue(cacheKey, out cacheItem))
+                lock (m_cache)
                 {
-                    data = cacheItem.Data;
+                    if (m_cache.TryGetValue(cacheKey, out cacheItem))
+                    {
+                        data = cacheItem.Data;
+                    }
                 }
             }
             
@@ -392,34 +399,37 @@ namespace Sollavo.Util.Cache.XML
                             // Get a list of keys to expire so we don't modify the cache while iterating
                             IList<CacheKey> keysToExpire = new List<CacheKey>();
 
-                            foreach (CacheKey cacheKey in sourceCache.Keys)
+                            lock (sourceCache)
                             {
-                                CacheItem cacheItem = sourceCache[cacheKey];
-
-                                // With DataFrequency 300, an item refreshed at 12:00:00 UTC
-                                // becomes stale from 12:05:00.
-                                if (forceClear || ( cacheItem != null && cacheItem.LastRefreshTime + TimeSpan.FromSeconds(sourceConfig.DataFrequency) <= currentTime ) )
+                                foreach (CacheKey cacheKey in sourceCache.Keys)
                                 {
-                                    if (sourceConfig.AutoRefreshCache)
+                                    CacheItem cacheItem = sourceCache[cacheKey];
+
+                                    // With DataFrequency 300, an item refreshed at 12:00:00 UTC
+                                    // becomes stale from 12:05:00.
+                                    if (forceClear || ( cacheItem != null && cacheItem.LastRefreshTime + TimeSpan.FromSeconds(sourceConfig.DataFrequency) <= currentTime ) )
                                     {
-                                        cacheItemsToRefreshList.Add(cacheKey.DataKey);
-                                    }
-                                    else
-                                    {
-                                        keysToExpire.Add( cacheKey );
+                                        if (sourceConfig.AutoRefreshCache)
+                                        {
+                                            cacheItemsToRefreshList.Add(cacheKey.DataKey);
+                                        }
+                                        else
+                                        {
+                                            keysToExpire.Add( cacheKey );
+                                        }
                                     }
                                 }
-                            }
 
-                            // Remove the expired items if data is never refreshed.. otherwise it will eventually grow
-                            if ( keysToExpire.Count > 0 )
-                            {
-                                LogHelper.log( string.Format("Removing {0} {1} items from cache", keysToExpire.Count, key), LogLevel.INFO );
-                            }
+                                // Remove the expired items if data is never refreshed.. otherwise it will eventually grow
+                                if ( keysToExpire.Count > 0 )
+                                {
+                                    LogHelper.log( string.Format("Removing {0} {1} items from cache", keysToExpire.Count, key), LogLevel.INFO );
+                                }
 
-                            foreach( CacheKey keyToExpire in keysToExpire )
-                            {
-                                sourceCache.Remove(keyToExpire);
+                                foreach( CacheKey keyToExpire in keysToExpire )
+                                {
+                                    sourceCache.Remove(keyToExpire);
+                                }
                             }
                            
                         }
@@ -555,7 +565,10 @@ namespace Sollavo.Util.Cache.XML
 
                 if ( cacheExists && clearIfDisabled && sourceConfig.MaxCacheSize <= 0)
                 {
-                    m_cache.Clear();
+                    lock (m_cache)
+                    {
+                        m_cache.Clear();
+                    }
                 }
                 if (!cacheExists)
                 {
