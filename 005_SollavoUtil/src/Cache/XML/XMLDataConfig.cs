@@ -16,7 +16,7 @@ namespace Sollavo.Util.Cache.XML
         private static XMLDataConfig s_instance;
 
         private string m_applicationDir;
-        private List<XMLDataSourceConfig> m_xmlSourceConfigList;
+        private List<XMLDataSourceConfig> m_xmlSourceConfigList = new List<XMLDataSourceConfig>();
 
         private Dictionary<string, XMLDataSourceConfig> m_xmlSourceMap = new Dictionary<string, XMLDataSourceConfig>(StringComparer.OrdinalIgnoreCase);
         
