@@ -192,16 +192,16 @@ namespace Sollavo.Util.Cache.XML
         string yString = y as string;
         if (xString != null && yString != null)
         {
-          int xMatched = xString.IndexOf(SearchCode, StringComparison.OrdinalIgnoreCase);
-          int yMatched = yString.IndexOf(SearchCode, StringComparison.OrdinalIgnoreCase);
+          int xMatched = xString.IndexOf(SearchCode ?? string.Empty, StringComparison.OrdinalIgnoreCase);
+          int yMatched = yString.IndexOf(SearchCode ?? string.Empty, StringComparison.OrdinalIgnoreCase);
           // A value that starts with the search code sorts before one that has the code later or
           // not at all (-1). Otherwise the values are compared by normal string order. For
           // example, with code "ab": "abc" comes before "xab".
-          if (xMatched == 0 && xMatched < yMatched)
+          if (xMatched == 0 && yMatched != 0)
           {
             result = -1;
           }
-          else if (yMatched == 0 && yMatched < xMatched)
+          else if (yMatched == 0 && xMatched != 0)
           {
             result = 1;
           }
