@@ -100,6 +100,7 @@ namespace Sollavo.Util.Cache.XML
                             // Longest prefix wins, so a nested node config claims values before
                             // its ancestor does.
                             int best = 0;
+                            node = null;
 
                             foreach (XMLDataNodeConfig n in config.Nodes)
                             {
@@ -111,8 +112,8 @@ namespace Sollavo.Util.Cache.XML
                                 }
                             }
 
-                            // The node is not reset per value, so a value with no prefix match
-                            // still attaches to the node matched by an earlier value.
+                            // The node is reset per value, so a value with no prefix match
+                            // is not attached to any node.
                             if (node != null)
                             {
                                 XMLProperty prop = node.FindProperty(name);
@@ -279,9 +280,9 @@ namespace Sollavo.Util.Cache.XML
                                         break;
                                     }
 
-                                    // Add throws if two keys or node configs supply the same
-                                    // property name for one index.
-                                    dict.Add(property.Name, val);
+                                    // If two keys or node configs supply the same property name
+                                    // for one index, the later value replaces the earlier one.
+                                    dict[property.Name] = val;
                                     LogHelper.log(string.Format("{0} - {1} - {2}", i, property.Name, val), LogLevel.INFO);
                                 }
                             }
