@@ -68,9 +68,9 @@ namespace Sollavo.Util.Cache.XML
             
             if (aggregate)
             {
-                // Aggregate sets the index past the last node so that the scan collects every
-                // value and then returns the whole list.
-                index = nodes.Count;
+                // Aggregate sets the index past any possible value index so that the scan collects
+                // every value and then returns the whole list.
+                index = int.MaxValue;
             }
             var valueCachedList = m_values;
             int counter = 0;
