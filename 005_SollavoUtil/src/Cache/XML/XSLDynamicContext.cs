@@ -281,8 +281,9 @@ namespace Sollavo.Util.Cache.XML
         {
             if (parameters.Length == 3)
             {
-                DateTime currentDate = Convert.ToDateTime(parameters[0]);
-                DateTime fromDate = Convert.ToDateTime(parameters[1]);
+                DateTime currentDate, fromDate;
+                DynamicFunction<object, bool>.TryChangeType(parameters[0], out currentDate);
+                DynamicFunction<object, bool>.TryChangeType(parameters[1], out fromDate);
 
                 BaseTypes.DateRangePeriod period =
                     IsMissing(parameters[2]) ? BaseTypes.DateRangePeriod.OneYear :
@@ -620,8 +621,8 @@ namespace Sollavo.Util.Cache.XML
             }
 
             /// <summary>
-            /// Only null and non-IConvertible values return false; Convert.ChangeType can still
-            /// throw for unparseable text or overflow.
+            /// Null, non-IConvertible values and failed conversions (unparseable text, overflow)
+            /// return false and leave default(T0).
             /// </summary>
             public static bool TryChangeType<T0>(Object value, out T0 newValue)
             {
@@ -629,13 +630,19 @@ namespace Sollavo.Util.Cache.XML
                 newValue = default(T0);
                 if (value == null) { return false; }
                 if (!(value is IConvertible)) { return false; }
-                newValue = (T0)Convert.ChangeType(value, t0);
+                try
+                {
+                    newValue = (T0)Convert.ChangeType(value, t0);
+                }
+                catch (FormatException) { return false; }
+                catch (OverflowException) { return false; }
+                catch (InvalidCastException) { return false; }
                 return true;
             }
         }
 
         /// <summary>
-        /// Variable whose XPath type is chosen from the runtime type of the initial value.
+        /// Variable whose XPath type is chosen from the runtime type of the current value.
         /// </summary>
         internal class DynamicVariable : IXsltContextVariable
         {
@@ -722,7 +729,9 @@ namespace Sollavo.Util.Cache.XML
                         {
                             throw new ArgumentException(String.Format("Types do not match {0}, {1}", newvaluetype, existingtype));
                         }
-                        _value = value;
+                        DynamicVariable typed = new DynamicVariable(_name, value);
+                        _value = typed._value;
+                        _type = typed._type;
                     }
                 }
             }
