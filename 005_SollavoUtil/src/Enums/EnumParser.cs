@@ -14,7 +14,7 @@ namespace Sollavo.Util.Enums
 		/// <summary>
 		/// A mapping of string to enum.
 		/// </summary>
-		static Dictionary<string, T> s_mapping;
+		static volatile Dictionary<string, T> s_mapping;
 
 		/// <summary>
 		/// Checsk that the enum mapping dictionary is created, and ensures that
@@ -36,12 +36,13 @@ namespace Sollavo.Util.Enums
 					{
 						// Keys are member names compared ignoring case, so "red" and "RED" both
 						// parse.
-						s_mapping = new Dictionary<string, T> (StringComparer.OrdinalIgnoreCase);
+						Dictionary<string, T> mapping = new Dictionary<string, T> (StringComparer.OrdinalIgnoreCase);
 					   
 					    foreach (object ev in Enum.GetValues(type))
 						{
-					        s_mapping.Add(ev.ToString(), (T) ev);
+					        mapping[ev.ToString()] = (T) ev;
 						}
+						s_mapping = mapping;
 					}
 				}
 				finally
