@@ -19,7 +19,8 @@ namespace Sollavo.Util.FTP
 		/// Lock and Monitor target shared by wait and notify. Each blocking call waits for the next
 		/// pulse from any FTPC event.
 		/// </summary>
-		private object m_monitor = "synchronizing variable";
+		private object m_monitor = new object();
+		private bool m_signalled = false;
 		private FTPCom.FTPC m_ftpc;
 		private bool m_inError = false;
 		private string m_errorMessage = string.Empty;
@@ -72,6 +73,7 @@ namespace Sollavo.Util.FTP
 			// Cleared before each operation so an earlier failure does not fail this one.
 			m_inError = false;
 
+			resetSignal();
 			m_ftpc.Connect();
 
 			// Throws FTPException if no event arrives in time; otherwise the first event of any
@@ -102,6 +104,7 @@ namespace Sollavo.Util.FTP
 		{
 			// Waits only when Login reports the request was sent; m_inError is not cleared here,
 			// so an earlier error remains.
+			resetSignal();
 			if(m_ftpc.Login())
 				wait(m_responseTimeout);
 
@@ -109,6 +112,7 @@ namespace Sollavo.Util.FTP
 			{
 				// Lists the folder after login so FileCount and GetFileName reflect the current
 				// folder.
+				resetSignal();
 				m_ftpc.Dir();
 				wait(m_responseTimeout);
 			}
@@ -207,6 +211,7 @@ namespace Sollavo.Util.FTP
 
 			// With a temporary name, the local file is written under that name, but size and date
 			// are still read for the remote name.
+			resetSignal();
 			if(tempFileName!=null && tempFileName.Length>0)
 			{
 				localFileName = Path.Combine(LocalFolder, tempFileName);
@@ -243,6 +248,7 @@ namespace Sollavo.Util.FTP
 		{
 			m_inError = false;
 
+			resetSignal();
 			m_ftpc.FileUpload(fileName, fileSize);
 
 			// Integer division; fileSize is the caller's value, not measured here.
@@ -294,6 +300,7 @@ namespace Sollavo.Util.FTP
 			{	
 				// A successful change is followed by a listing, so file lookups see the new
 				// folder.
+				resetSignal();
 				m_ftpc.Dir();
 				wait(m_responseTimeout);
 
@@ -360,13 +367,22 @@ namespace Sollavo.Util.FTP
 		{
 			lock(this.m_monitor)
 			{
+				m_signalled = true;
 				Monitor.PulseAll(this.m_monitor);
+			}
+		}
+
+		private void resetSignal()
+		{
+			lock(this.m_monitor)
+			{
+				m_signalled = false;
 			}
 		}
 
 		/// <summary>
 		/// A positive wait times out with FTPException; zero or less waits with no limit. A pulse
-		/// sent before this lock is taken is lost.
+		/// sent before this lock is taken is remembered and ends the wait at once.
 		/// </summary>
 		private void wait(int milliSecondsToWait)
 		{
@@ -374,13 +390,15 @@ namespace Sollavo.Util.FTP
 			{
 				if(milliSecondsToWait > 0)
 				{
-					bool waitFinished = Monitor.Wait(this.m_monitor, milliSecondsToWait);
+					bool waitFinished = m_signalled || Monitor.Wait(this.m_monitor, milliSecondsToWait);
 
 					if(!waitFinished)
 						throw new FTPException("Time Out: No response from FTP server in " + (milliSecondsToWait/1000) + " seconds.");
 				}
-				else
+				else if(!m_signalled)
 					Monitor.Wait(this.m_monitor);
+
+				m_signalled = false;
 			}
 		}
 
