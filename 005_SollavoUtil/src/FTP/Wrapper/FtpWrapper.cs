@@ -481,7 +481,7 @@ namespace Sollavo.Util.FTP.Wrapper
                 // that worked.
                 if (FtpConnection.ChangeWorkingDirectory(directory))
                 {
-                    m_currentDir = directory;
+                    m_currentDir = FtpConnection.ServerDirectory;
                     return true;
                 }
                 else
