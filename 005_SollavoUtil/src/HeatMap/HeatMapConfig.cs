@@ -173,9 +173,10 @@ namespace Sollavo.Util.HeatMap
 
 		[XmlElement(ElementName="PropertyDefinition")]
 		public PropertyDefinition[] PropertyDefinitions {
-			// Requires PropertyDefinitions to have been assigned first, since the table starts
+			// Returns an empty array while the table is still null, since the table starts
 			// null.
 			get {
+				if (m_propertyDefinitions == null) return new PropertyDefinition[0];
 				PropertyDefinition[] definitions = new PropertyDefinition[m_propertyDefinitions.Count];
 				int i = 0;
 				foreach(PropertyDefinition definition in m_propertyDefinitions.Values){
