@@ -84,7 +84,7 @@ namespace Sollavo.Util.Layout
 
 		public override int GetHashCode()
 		{
-			return m_area.GetHashCode();
+			return m_area.Location.GetHashCode();
 		}
 
 		/// <summary>
