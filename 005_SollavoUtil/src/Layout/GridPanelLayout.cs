@@ -188,6 +188,10 @@ namespace Sollavo.Util.Layout
 							m_gridLayout.Add( newGridArea, layoutable );
 							layoutable.Visible = true;
 						}
+						else
+						{
+							layoutable.Visible = false;
+						}
 					}
 					setPositions();
 					m_layoutRequired = false;
