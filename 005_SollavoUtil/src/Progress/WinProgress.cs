@@ -52,6 +52,7 @@ namespace Sollavo.Util.Progress
 		public void init(string title, int totalCount)
 		{
 			this.Text = title;
+			m_isCancelled = false;
 			m_currentCount = 0;
 			m_totalCount = totalCount;
 			prgProgress.Maximum = totalCount;
