@@ -30,8 +30,8 @@ namespace Sollavo.Util.RSS
         }
 
         /// <summary>
-        /// Throws ApplicationException for a name that is not configured. Every call returns the
-        /// same list instance, which is refilled in place on reload. A failed read is swallowed:
+        /// Throws ApplicationException for a name that is not configured. A reload stores a new
+        /// list, and lists returned earlier are not changed. A failed read is swallowed:
         /// the old items stay, ReadErrorOccurred is set, and the next reload waits longer. A first
         /// read that fails returns an empty list.
         /// </summary>
@@ -44,8 +44,7 @@ namespace Sollavo.Util.RSS
             RssFeedConfig rssFeedConfig = m_consumerProperties.RssFeeds[rssFeedName];
             List<RssItem> retItems = null;
 
-            // Released in the finally block, so the map and the list contents are changed under
-            // the lock.
+            // Released in the finally block, so the map is changed under the lock.
             Lock.getLock(this);
             try
             {
@@ -62,12 +61,12 @@ namespace Sollavo.Util.RSS
                 // LastReadTime starts at DateTime.MinValue, so the first call fetches the feed.
                 if (rssFeedConfig.LastReadTime.AddSeconds(rssFeedConfig.ReloadDelaySeconds) < DateTime.Now)
                 {
-                    // The fetch happens before the clear, so if it throws, the cached items are
+                    // The fetch happens before the swap, so if it throws, the cached items are
                     // left untouched.
                     List<RssItem> rssItemList = getRssItems(rssFeedConfig);
-                    //Now that we know it loaded properly, clear the old list and add the new
-                    retItems.Clear();
-                    retItems.AddRange(rssItemList);
+                    //Now that we know it loaded properly, replace the old list with the new
+                    retItems = rssItemList;
+                    m_rssItemsMap[rssFeedName] = retItems;
                     // Only a successful read moves LastReadTime. After a failure, the next check
                     // uses the old time plus the longer error delay.
                     rssFeedConfig.LastReadTime = DateTime.Now;
