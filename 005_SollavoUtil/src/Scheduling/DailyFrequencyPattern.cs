@@ -19,8 +19,8 @@ namespace Sollavo.Util.Scheduling
 
         /// <summary>
         /// Steps forward Period days at a time. When BusinessDaysOnly is set, a step that lands on
-        /// a weekend is followed by further whole steps until it reaches a weekday. With Period 0,
-        /// weekends are not skipped.
+        /// a weekend is followed by further whole steps until it reaches a weekday; when Period is a
+        /// multiple of 7, single days are stepped instead. With Period 0, weekends are not skipped.
         /// </summary>
         protected override DateTime getNextDate(DateTime date)
         {
@@ -30,7 +30,7 @@ namespace Sollavo.Util.Scheduling
             {
                 while (next.DayOfWeek == DayOfWeek.Saturday || next.DayOfWeek == DayOfWeek.Sunday)
                 {
-                    next = next.AddDays(Period);
+                    next = next.AddDays(Period % 7 == 0 ? 1 : Period);
                 }
             }
             return next;
