@@ -36,9 +36,13 @@ namespace Sollavo.Util.Scheduling
         public List<DateTime> getDates(DateRange range)
         {
             List<DateTime> dates = new List<DateTime>();
-            for (DateTime date = getNextDate(range.From.AddDays(-1)); date <= range.To; date = getNextDate(date))
+            for (DateTime date = getNextDate(range.From.AddDays(-1)); date <= range.To; )
             {
                 dates.Add(date);
+                DateTime next = getNextDate(date);
+                if (next <= date)
+                    break;
+                date = next;
             }
             return dates;
         }
