@@ -49,7 +49,7 @@ namespace Sollavo.Util.Scheduling
             DateTime next = date.AddMonths(Period);
             if (UseNumberedDay)
             {
-                next = next.AddDays(DayToRun - next.Day);
+                next = next.AddDays(Math.Min(DayToRun, DateTime.DaysInMonth(next.Year, next.Month)) - next.Day);
             }
             else
             {
