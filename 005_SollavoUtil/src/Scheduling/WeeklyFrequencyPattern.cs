@@ -33,7 +33,16 @@ namespace Sollavo.Util.Scheduling
 
             if (dayIndex == -1)
             {
-                nextDay = m_daysToRun[0];
+                int bestOffset = 8;
+                foreach (DayOfWeek day in m_daysToRun)
+                {
+                    int offset = ((int)day - (int)date.DayOfWeek + 7) % 7;
+                    if (offset < bestOffset)
+                    {
+                        bestOffset = offset;
+                        nextDay = day;
+                    }
+                }
                 useNextWeek = false;
             }
             else if (dayIndex < m_daysToRun.Count - 1)
