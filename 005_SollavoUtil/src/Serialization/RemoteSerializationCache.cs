@@ -139,6 +139,8 @@ namespace Sollavo.Util.Serialization {
                     m_cache.Remove(key);
                 }
                 m_cache.Add(key, object2);
+                if (result)
+                    Monitor.PulseAll(m_cache);
                 if (info != null)
                     info.AddValue(UPDATE_TIME, updateTime.Value);
 
