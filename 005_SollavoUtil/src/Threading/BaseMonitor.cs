@@ -27,6 +27,8 @@ namespace Sollavo.Util.Threading
 		[NonSerialized]
 		private System.Threading.Thread	m_timerThread;
 
+		private static readonly object s_timerThreadLock = new object();
+
 
 		/// <summary>
 		/// Constructor declaring default values.
@@ -65,9 +67,13 @@ namespace Sollavo.Util.Threading
 			{
 				// A running check holds the lock for its whole duration, so it is aborted before
 				// the lock is taken; otherwise stop would wait for the check to finish.
-				if (m_timerThread != null)
+				lock (s_timerThreadLock)
 				{
-					m_timerThread.Abort();
+					if (m_timerThread != null)
+					{
+						m_timerThread.Abort();
+						m_timerThread = null;
+					}
 				}
 			}
 			catch(Exception)
@@ -163,17 +169,28 @@ namespace Sollavo.Util.Threading
 
 			try
 			{
-				m_timerThread = System.Threading.Thread.CurrentThread;
+				lock (s_timerThreadLock)
+				{
+					m_timerThread = System.Threading.Thread.CurrentThread;
+				}
 
-				stopTimer();
+				try
+				{
+					stopTimer();
 
-				if(IsEnabled)
-					checkForUpdates(m_firstTime);
-			}
-			catch(Exception ex)
-			{
-				// Exceptions from checkForUpdates are swallowed so that monitoring continues.
-				string dud = ex.ToString();
+					if(IsEnabled)
+						checkForUpdates(m_firstTime);
+				}
+				catch(Exception ex)
+				{
+					// Exceptions from checkForUpdates are swallowed so that monitoring continues.
+					string dud = ex.ToString();
+				}
+
+				lock (s_timerThreadLock)
+				{
+					m_timerThread = null;
+				}
 			}
 			finally
 			{
