@@ -198,11 +198,12 @@ namespace Sollavo.Util.Threading
                             Interlocked.Increment(ref m_activeThreads);
                             wi.Callback.Invoke(wi);
                         }
-                        catch (ThreadAbortException)
+                        catch (ThreadAbortException ex)
                         {
                             // Only an abort raised inside a work item reaches this handler.
-                            // Cancelling the abort returns the thread to the loop.
-                            Thread.ResetAbort();
+                            // Cancelling an abort not raised by Reset returns the thread to the loop.
+                            if (!"Reset".Equals(ex.ExceptionState))
+                                Thread.ResetAbort();
                         }
                         catch (Exception ex)
                         {
