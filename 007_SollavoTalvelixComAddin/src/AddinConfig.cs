@@ -190,13 +190,16 @@ namespace Sollavo.TalvelixComAddin
             var text = new XText(Environment.NewLine);
             feedItemsEle.Add(text);
 
-            // Throws if FeedItems is null, which is the case when the loaded file had no FeedItems
-            // element.
-            foreach (var fi in Instance.FeedItems)
+            // FeedItems is null when the loaded file had no FeedItems element; the list is then
+            // written empty.
+            if (Instance.FeedItems != null)
             {
-                var ele = addNewElement(feedItemsEle, "FeedItem", string.Empty, 2);
-                ele.Add(new XAttribute("url", fi.Url));
-                ele.Add(new XAttribute("displayName", fi.DisplayName));
+                foreach (var fi in Instance.FeedItems)
+                {
+                    var ele = addNewElement(feedItemsEle, "FeedItem", string.Empty, 2);
+                    ele.Add(new XAttribute("url", fi.Url));
+                    ele.Add(new XAttribute("displayName", fi.DisplayName));
+                }
             }
 
             text = new XText("\t");
@@ -214,12 +217,13 @@ namespace Sollavo.TalvelixComAddin
         public String GetHelpUrl(String email = null)
         {
             var parameters = new Dictionary<String, String>();
+            var url = HelpUrl;
             // ************************
             // Add support for adding email and product in the URL
             // ************************
             if (HelpUrl != null)
             {
-                var url = HelpUrl.Trim();
+                url = HelpUrl.Trim();
                 // Prefix match on trimmed text, so any path or query under these hosts counts.
                 if ((s_defaultLiveChatLinks.Any(supportedUrl => url.StartsWith(supportedUrl))))
                 {
@@ -234,7 +238,7 @@ namespace Sollavo.TalvelixComAddin
             }
 
             // Add the parameters.
-            return URLPath.AppendQueryToUrl(HelpUrl, parameters); ;
+            return URLPath.AppendQueryToUrl(url, parameters); ;
         }
 
         private static AddinConfig s_instance = null;
