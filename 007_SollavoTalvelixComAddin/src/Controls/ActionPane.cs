@@ -1108,7 +1108,11 @@ namespace Sollavo.TalvelixComAddin.Controls
                     }
                     else
                     {
-                        LaunchInExternalBrowser(url);
+                        Uri linkUri;
+                        if (TryGetWebLink(url, out linkUri))
+                        {
+                            LaunchInExternalBrowser(url);
+                        }
                     }
 
                     e.Cancel = true;
