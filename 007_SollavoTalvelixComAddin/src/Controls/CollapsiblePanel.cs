@@ -481,7 +481,7 @@ namespace Sollavo.TalvelixComAddin.Controls
             {
                 foreach (FilterItem item in lstFilter.Items)
                 {
-                    if (item.Title.Equals(filterType.Name, StringComparison.InvariantCultureIgnoreCase))
+                    if (item.Title.StartsWith(string.Format("{0}:", filterType.Name), StringComparison.InvariantCultureIgnoreCase))
                     {
                         MessageBox.Show("This filter has already been added.", OPTION_FILTER, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
@@ -1140,9 +1140,9 @@ namespace Sollavo.TalvelixComAddin.Controls
                     {
                         if (modifierSettingValue > -1)
                         {
-                            // NumericUpDown throws when the value lies outside the Minimum and
-                            // Maximum just taken from the modifier's range.
-                            numRangedModifierValue.Value = modifierSettingValue;
+                            // The value is kept within the Minimum and Maximum just taken from
+                            // the modifier's range.
+                            numRangedModifierValue.Value = Math.Max(numRangedModifierValue.Minimum, Math.Min(numRangedModifierValue.Maximum, modifierSettingValue));
                         }
                         else
                         {
