@@ -239,6 +239,9 @@ namespace Sollavo.TalvelixComAddin.Controls
                                         }
                                     }
                                 }
+                                // The checked fields must be rebuilt on next access
+                                m_refreshMultiFields = true;
+
                                 // Clear the contents and re-add only things from the current namespace
                                 namespaces.Clear();
                                 namespaces.Add(selectedNs);
@@ -383,8 +386,14 @@ namespace Sollavo.TalvelixComAddin.Controls
             bool recurse)
         {
             // Loop through nodes
-            foreach (TreeNodeEx node in nodes)
+            foreach (TreeNode treeNode in nodes)
             {
+                TreeNodeEx node = treeNode as TreeNodeEx;
+                if (node == null)
+                {
+                    continue;
+                }
+
                 string propertyText = null;
 
                 // Get text from node property
