@@ -37,7 +37,7 @@ namespace Sollavo.TalvelixComAddin.DataModel
             // The client version is filled in even when offline and keeps only the first three
             // version parts, for example 4.2.1 from 4.2.1.7.
             string clientVersion = Sollavo.TalvelixClientCommon.ClientInfo.Version.ToString(3);
-            string clientCurrency = (onLine && AddinHelper.SharedData != null) ? AddinHelper.EvaluateSysInfoDate("clientCurrency") as string : string.Empty;
+            string clientCurrency = (onLine && AddinHelper.SharedData != null) ? AddinHelper.EvaluateSysInfo("clientCurrency") as string : string.Empty;
             return new UserStatus(onLine, userName, server, clientVersion, sessionStart, clientCurrency);
         }
 
