@@ -349,10 +349,8 @@ namespace Sollavo.TalvelixComAddin.Forms
                     imageComboItem.Image = img;
                     imageComboItem.Item = displayItem;
                     int idx = this.cmbRankType.Items.Add(imageComboItem);
-                    if (this.m_idParams.RankType != null
-                    && this.m_idParams.RankType.IsLiteral
-                    && !string.IsNullOrEmpty(this.m_idParams.RankType.Value)
-                    && rankType.Equals(this.m_idParams.RankType.Value, StringComparison.InvariantCultureIgnoreCase))
+                    if (!string.IsNullOrEmpty(selectedRankType)
+                    && rankType.Equals(selectedRankType, StringComparison.InvariantCultureIgnoreCase))
                     {
                         this.cmbRankType.SelectedIndex = idx;
                         found = true;
@@ -393,6 +391,7 @@ namespace Sollavo.TalvelixComAddin.Forms
                 // ignored. For example, "M;5;T" gives market M, rank 5 and rank type T.
                 string[] parts = m_idParams.Identifier.Value.Split(';');
                 string rankType = null;
+                string rankText = null;
                 if (parts.Length > 1)
                 {
                     // core identifier format is separated by ;
@@ -405,11 +404,10 @@ namespace Sollavo.TalvelixComAddin.Forms
                                 this.textMarketId.Text = val;
                                 break;
                             case 1:
-                                // The rank must fit numRank's current range, because the rank type
-                                // list that can change Maximum is only filled afterwards. A bad
-                                // number or an out-of-range value throws into the catch below, and
-                                // then neither list is populated.
-                                this.numRank.Value = Convert.ToDecimal(val);
+                                // The rank is applied once the rank type list has set Maximum.
+                                // A value that is not a number is ignored, and one outside the
+                                // range is clamped.
+                                rankText = val;
                                 break;
                             case 2:
                                 rankType = val;
@@ -432,6 +430,12 @@ namespace Sollavo.TalvelixComAddin.Forms
                 }
                 // Unlike Load, this fills the rank type list even when RANKTYPE is not supported.
                 this.populateRankTypesList(rankType);
+
+                decimal rank;
+                if (rankText != null && decimal.TryParse(rankText, out rank))
+                {
+                    this.numRank.Value = Math.Max(this.numRank.Minimum, Math.Min(rank, this.numRank.Maximum));
+                }
             }
             catch (Exception exc)
             {
