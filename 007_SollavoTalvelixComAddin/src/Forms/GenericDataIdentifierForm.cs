@@ -527,7 +527,7 @@ namespace Sollavo.TalvelixComAddin.Forms {
                         // the open quote with "& and, unless it is the last part, reopens it with
                         // &". With Date from cell A1 and Rank 3, the result is
                         // "Date="&A1&";Rank=3".
-                        idToAdd = String.Format("{0}" + idToAdd + "{1}", "\"&", (index < (rawIdentifiers.Count - 1) ? "&\"" : ""));
+                        idToAdd = String.Format("{0}{1}{2}", "\"&", idToAdd, (index < (rawIdentifiers.Count - 1) ? "&\"" : ""));
                     }
                     else {
                         // A literal adds a closing quote only when a cell reference opened one and
