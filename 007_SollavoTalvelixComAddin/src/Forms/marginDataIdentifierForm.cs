@@ -85,7 +85,7 @@ namespace Sollavo.TalvelixComAddin.Forms
                             // as literal.
                             if (m_idParams.InstrumentId.IsLiteral && m_idParams.InstrumentIdType != null &&
                                 (m_idParams.InstrumentIdType.Value != null) &&
-                                !m_idParams.InstrumentIdType.Equals("ANY"))
+                                !m_idParams.InstrumentIdType.Value.Equals("ANY"))
                                 txtInstrumentValue = String.Format("{0}={1}", m_idParams.InstrumentIdType.Value, txtInstrumentValue);
 
                             if (!m_idParams.InstrumentId.IsLiteral) txtInstrumentValue = "=" + txtInstrumentValue;
@@ -194,8 +194,8 @@ namespace Sollavo.TalvelixComAddin.Forms
                     int index = this.cmbRankType.Items.Add(img);
 
                     //Find the selected item.
-                    if (m_idParams.RankType != null && m_idParams.RankType.IsLiteral && !string.IsNullOrEmpty(m_idParams.RankType.Value)
-                        && key.Equals(m_idParams.RankType.Value, StringComparison.InvariantCultureIgnoreCase))
+                    if (!string.IsNullOrEmpty(selectedRankType)
+                        && key.Equals(selectedRankType, StringComparison.InvariantCultureIgnoreCase))
                     {
                         this.cmbRankType.SelectedIndex = index;
                         selectionMade = true;
@@ -218,6 +218,7 @@ namespace Sollavo.TalvelixComAddin.Forms
                 // entity;rank;ranktype, e.g. "F1;5;X". Parts after the third are ignored.
                 string[] ids = this.m_idParams.Identifier.Value.Split(new char[] { ';' });
                 string ranktype = null;
+                string rankText = null;
 
                 if (ids.Length > 1)
                 {
@@ -239,9 +240,9 @@ namespace Sollavo.TalvelixComAddin.Forms
                                 }
                                 else
                                 {
-                                    // Non-numeric text throws here. The catch logs it and skips
-                                    // the rest, including filling the rank type list.
-                                    this.numRank.Value = Convert.ToDecimal(id);
+                                    // The rank is applied once the rank type list has set
+                                    // Maximum.
+                                    rankText = id;
                                     rbRank.Checked = true;
                                 }
                                 break;
@@ -261,6 +262,12 @@ namespace Sollavo.TalvelixComAddin.Forms
                 }
 
                 this.PopulateRankTypesList(ranktype);
+
+                // Non-numeric or too small text keeps the current value. A larger value is
+                // clamped to the maximum.
+                decimal rank;
+                if (rankText != null && Decimal.TryParse(rankText, out rank) && rank >= this.numRank.Minimum)
+                    this.numRank.Value = Math.Min(rank, this.numRank.Maximum);
             }
             catch (Exception ex)
             {
