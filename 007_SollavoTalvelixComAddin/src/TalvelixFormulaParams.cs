@@ -580,6 +580,7 @@ namespace Sollavo.TalvelixComAddin
             continue;
           }
         }
+        if (i == identifierParams.Length) break;
         // Quotes toggle in and out of a string so that a comma inside "a,b" stays in the segment.
         // A doubled quote toggles twice and changes nothing.
         if (identifierParams[i] == '\"')
