@@ -78,12 +78,11 @@ namespace Sollavo.TalvelixRtdServer
 			Preferences.initConfig(null);
 
 			// Timeout precedence: if either the local config or the preferences give a positive
-			// value, the preferences value wins unless it is below zero, in which case the local
-			// config value is used. Otherwise the shared RtdConfig value applies. For example,
-			// local 30 and preferences 0 gives 0, because 0 is not below -1; local 0 and
-			// preferences -1 falls through to RtdConfig.
+			// value, a positive preferences value wins, otherwise the local config value is used.
+			// Otherwise the shared RtdConfig value applies. For example, local 30 and preferences
+			// 0 gives 30; local 0 and preferences -1 falls through to RtdConfig.
 			int timeout = RtdLocalConfig.Instance.QueryTimeout > 0 || Preferences.getInstance().QueryTimeout > 0 ? 
-				Preferences.getInstance().QueryTimeout > -1 ? Preferences.getInstance().QueryTimeout : RtdLocalConfig.Instance.QueryTimeout
+				Preferences.getInstance().QueryTimeout > 0 ? Preferences.getInstance().QueryTimeout : RtdLocalConfig.Instance.QueryTimeout
 				: RtdConfig.Instance.QueryTimeout;
 
 			m_client = new ApiClient(RtdLocalConfig.Instance.ApiUrl, timeout);
@@ -759,9 +758,11 @@ namespace Sollavo.TalvelixRtdServer
 
                 if (RtdLocalConfig.Instance.IsIntegrationMode)
 				{
-					// In integration mode LastKnownLoginDetails must not be null here. Compression
-					// needs both the per-user setting and the shared config switch.
-					result = m_loginFactory.LastKnownLoginDetails.HttpCompressionEnabled.GetValueOrDefault();
+					// In integration mode LastKnownLoginDetails is null until the external login
+					// succeeds, and compression is then off. Compression needs both the per-user
+					// setting and the shared config switch.
+					result = m_loginFactory.LastKnownLoginDetails != null &&
+						m_loginFactory.LastKnownLoginDetails.HttpCompressionEnabled.GetValueOrDefault();
 				}
 				else
 				{
@@ -1202,11 +1203,11 @@ namespace Sollavo.TalvelixRtdServer
 				DateTime startTime = (DateTime) header.StatusStartTime.Value;
 				TimeSpan elapsedTime = DateTime.Now - startTime;
 
-				// The start time and duration come from the status header. Only the minutes
-				// component of the elapsed span is used, so an elapsed time of 1h05m counts as 5.
+				// The start time and duration come from the status header; the duration is in
+				// minutes, and the whole minutes elapsed are taken from it.
 				// The result is compared against the configured trigger list, so only exact
 				// matches produce a warning.
-				int minutesUntilShutdown = durationSeconds - elapsedTime.Minutes;
+				int minutesUntilShutdown = durationSeconds - (int) elapsedTime.TotalMinutes;
 
 				// Remembering the last minute value shown means each trigger fires once, even
 				// though heartbeats arrive many times within the same minute.
