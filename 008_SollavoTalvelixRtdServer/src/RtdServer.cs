@@ -972,7 +972,7 @@ namespace Sollavo.TalvelixRtdServer
 
                     RtdLogging.LogError(Logger, ex);
                     
-                    RtdLogging.LogMessage(Logger, Level.Info, "Attempt #{0} to update Excel failed. {1} attempts remaining. {2} topics pending.", m_failedAttemptCount, (maxRetryAttempts - m_failedAttemptCount), pendingList.Count);
+                    RtdLogging.LogMessage(Logger, Level.Info, "Attempt #{0} to update Excel failed. {1} attempts remaining. {2} topics pending.", m_failedAttemptCount, (maxRetryAttempts - m_failedAttemptCount), pendingList != null ? pendingList.Count : 0);
                 }
                 else
                 {
