@@ -117,9 +117,8 @@ namespace Welmedex.FenveZo
             if (!string.IsNullOrEmpty(url))
             {
                 // Uses 30000 ms when neither timeout is positive. Otherwise the preference wins
-                // when it is zero or more: preference 0 with local config 10000 gives 0, and
-                // preference -1 with local config 10000 gives 10000.
-                int queryTimeout = (RtdLocalConfig.Instance.QueryTimeout <= 0 && Preferences.getInstance().QueryTimeout <= 0 ? 30000 : (Preferences.getInstance().QueryTimeout > -1 ? Preferences.getInstance().QueryTimeout : RtdLocalConfig.Instance.QueryTimeout));
+                // when it is positive: preference 0 or -1 with local config 10000 gives 10000.
+                int queryTimeout = (RtdLocalConfig.Instance.QueryTimeout <= 0 && Preferences.getInstance().QueryTimeout <= 0 ? 30000 : (Preferences.getInstance().QueryTimeout > 0 ? Preferences.getInstance().QueryTimeout : RtdLocalConfig.Instance.QueryTimeout));
 
                 //API
                 ApiClient apiClient = new ApiClient(url, queryTimeout);
