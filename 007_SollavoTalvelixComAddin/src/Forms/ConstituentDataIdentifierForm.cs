@@ -180,9 +180,8 @@ namespace Sollavo.TalvelixComAddin.Forms
                     int index = this.cmbRankType.Items.Add(item);
 
                     // Select the item if defined
-                    if (m_idParams.RankType != null && m_idParams.RankType.IsLiteral
-                    && !string.IsNullOrEmpty(m_idParams.RankType.Value)
-                    && rankTypeName.Equals(m_idParams.RankType.Value, StringComparison.InvariantCultureIgnoreCase))
+                    if (!string.IsNullOrEmpty(selectedRankType)
+                    && rankTypeName.Equals(selectedRankType, StringComparison.InvariantCultureIgnoreCase))
                     {
                         this.cmbRankType.SelectedIndex = index;
                         found = true;
@@ -210,6 +209,7 @@ namespace Sollavo.TalvelixComAddin.Forms
                 // ignored, and a string with no ";" is taken as the market alone.
                 string[] idParts = this.m_idParams.Identifier.Value.Split(new char[] { ';' });
                 string selectedRankType = null;
+                string rankText = null;
                 if (idParts.Length > 1)
                 {
                     int i = 0;
@@ -221,7 +221,8 @@ namespace Sollavo.TalvelixComAddin.Forms
                                 this.txtMarketId.Text = idPart;
                                 break;
                             case 1:
-                                this.numRank.Value = Convert.ToDecimal(idPart);
+                                // The rank is applied once the rank type list has set Maximum.
+                                rankText = idPart;
                                 break;
                             case 2:
                                 selectedRankType = idPart;
@@ -236,11 +237,16 @@ namespace Sollavo.TalvelixComAddin.Forms
                 }
 
                 PopulateRankTypesList(selectedRankType);
+
+                // A value that is not a number is ignored, and one outside the range is clamped.
+                decimal rank;
+                if (rankText != null && decimal.TryParse(rankText, out rank))
+                {
+                    this.numRank.Value = Math.Max(this.numRank.Minimum, Math.Min(rank, this.numRank.Maximum));
+                }
             }
             catch (Exception ex)
             {
-                // A failure, such as a non-numeric rank part, is only logged. The dialog then
-                // opens with whatever was set before the failure.
                 AddinHelper.LogError(ex);
             }
         }
