@@ -43,6 +43,15 @@ namespace SollavoTalvelix.Tests.FenveZo
             Assert.Contains("API Version 4.2", m_events[1]);
         }
 
+        /// <summary>A query timeout of 0 in the preferences leaves the local config's timeout.</summary>
+        [Fact]
+        public void RunSimpleTest_with_a_zero_timeout_preference_uses_the_local_timeout()
+        {
+            Sollavo.TalvelixClientCommon.DataModel.Preferences.getInstance().QueryTimeout = 0;
+            m_helper.RunSimpleTest();
+            Assert.Contains("API Version 4.2", m_events.Last());
+        }
+
         [Fact]
         public void RunTest_drives_the_RTD_server_and_reports_its_values_and_log()
         {

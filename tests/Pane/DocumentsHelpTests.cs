@@ -43,6 +43,15 @@ namespace SollavoTalvelix.Tests.Pane
             }
         }
 
+        /// <summary>A live chat help address is trimmed and gets the origin, email and product once.</summary>
+        [Fact]
+        public void Help_url_of_live_chat_gets_origin_email_and_product_once()
+        {
+            var config = new AddinConfig { HelpUrl = " https://caldera.force.com/chat?buttonOrigin=OLD&lang=en" };
+            Assert.Equal("https://caldera.force.com/chat?lang=en&buttonOrigin=WELMEDEX&suppliedEmail=a%40b.example&suppliedProduct=SFT",
+                config.GetHelpUrl("a@b.example"));
+        }
+
         /// <summary>The Help tab shows the help page of addin_config.xml once the user has logged in.</summary>
         [Fact]
         public void Help_shows_the_configured_help_page()

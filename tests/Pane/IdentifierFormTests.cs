@@ -62,5 +62,27 @@ namespace SollavoTalvelix.Tests.Pane
             Assert.True(form.RankIsCellReference);
             Assert.Equal("B2", form.Rank);
         }
+
+        /// <summary>
+        /// An identifier of the older form "entity;rank;rank type" selects its rank type, and its
+        /// rank is kept up to that type's maximum, above the designer's 20.
+        /// </summary>
+        [Fact]
+        public void Legacy_identifiers_select_their_rank_type_and_rank()
+        {
+            using (var margin = new MarginDataIdentifierForm(rankTypes(), "F1;25;BottomByPrice"))
+            using (var constituent = new ConstituentDataIdentifierForm(rankTypes(), "FTSE100;25;BottomByPrice"))
+            using (var account = new AccountPerformanceIdentifierForm(new System.Collections.Generic.List<string> { "MARKET", "RANKTYPE", "RANK" },
+                "EU;25;TopByVolume", rankTypes()))
+            {
+                // shown modeless: without a rank type the OK button stays disabled
+                margin.Show();
+                constituent.Show();
+                account.Show();
+                Assert.Equal(new[] { "F1", "BottomByPrice", "25" }, new[] { margin.Entity, margin.RankType, margin.Rank });
+                Assert.Equal(new[] { "FTSE100", "BottomByPrice", "25" }, new[] { constituent.Market, constituent.RankType, constituent.Rank });
+                Assert.Equal(new[] { "TopByVolume", "10" }, new[] { account.RankType, account.Rank });
+            }
+        }
     }
 }

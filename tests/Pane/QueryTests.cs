@@ -27,6 +27,15 @@ namespace SollavoTalvelix.Tests.Pane
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
+        /// <summary>A text holding an opening bracket in a selected cell's formula ends the
+        /// reading of its parameters there, keeping those before it.</summary>
+        [Fact]
+        public void A_formula_with_an_unmatched_bracket_in_a_text_keeps_its_identifier()
+        {
+            var formula = Sollavo.TalvelixComAddin.TalvelixFormulaParams.FromString("=dxg(\"ANY=HRBF\",\"Price (\")");
+            Assert.Equal("ANY=HRBF", formula.Identifier.Value);
+        }
+
         /// <summary>Presses Enter in the identifier box.</summary>
         static void enter(ComboIdentifierControl box)
         {
@@ -168,6 +177,7 @@ namespace SollavoTalvelix.Tests.Pane
                 advanced.cmbFilterValue.SelectedItem = "Dark";
                 Assert.True(PaneHost.Until(() => field<Button>(advanced, "btnAddToFilter").Enabled));
                 field<Button>(advanced, "btnAddToFilter").PerformClick();
+                field<Button>(advanced, "btnAddToFilter").PerformClick();      // the same venue again is refused
                 sheet.Cells[3, 1].Select();
                 Assert.True(PaneHost.Until(() => field<ListBox>(advanced, "lstFilter").Enabled && field<Control>(advanced, "btnFilterReference").Enabled));
                 getResults.PerformClick();
