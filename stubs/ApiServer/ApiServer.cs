@@ -1,9 +1,9 @@
-// Stand-in for the API server that 006's ApiClient calls: the SOAP 1.1 web service at
+// Stand-in for the API server that Sollavo.TalvelixApiClient's ApiClient calls: the SOAP 1.1 web service at
 // <ApiUrl>/TalvelixApi/Api.asmx and the configuration pages rtd_config.aspx, field_config.aspx and
 // splash_screen_config.aspx. It listens on 127.0.0.1 (port from the Port setting in
 // ApiServer.exe.config or from --port), keeps sessions in a cookie, answers from data/ beside the
-// program and reaches the field values and update dates through 001's plugin contract (the
-// StandInData plug-in, loaded by MEF from plugins/). Faults are built by 001's ApiExceptionFactory.
+// program and reaches the field values and update dates through Sollavo.TalvelixApiCommon's plugin contract (the
+// StandInData plug-in, loaded by MEF from plugins/). Faults are built by Sollavo.TalvelixApiCommon's ApiExceptionFactory.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the API server's data plug-in. The API server stand-in (stubs/ApiServer) loads it
-// by MEF through 001's PluginDataProviderConfig; it answers getData, the update dates and the
+// by MEF through Sollavo.TalvelixApiCommon's PluginDataProviderConfig; it answers getData, the update dates and the
 // permission checks from the server's data file (data/stand_in_data.xml beside the server),
 // and ranked data (searches, rankings) from the rank maximums of the field config.
 using System;

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SollavoTalvelix.Tests.Api
 {
-    /// <summary>006's ApiClient against the API server stand-in and its data (stubs/ApiServer/data).</summary>
+    /// <summary>Sollavo.TalvelixApiClient's ApiClient against the API server stand-in and its data (stubs/ApiServer/data).</summary>
     public class ApiClientTests : IClassFixture<ApiServerFixture>
     {
         readonly ApiServerFixture m_server;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SollavoTalvelix.Tests.Api
 {
-    /// <summary>005's SOAP proxy base, as a service client derives from it, against the API stand-in.</summary>
+    /// <summary>Sollavo.Util's SOAP proxy base, as a service client derives from it, against the API stand-in.</summary>
     public class ProxyClientBaseTests : IClassFixture<ApiServerFixture>
     {
         const string NS = "http://localhost/TalvelixApi/TalvelixApi/";

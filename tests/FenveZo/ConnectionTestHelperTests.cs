@@ -12,7 +12,7 @@ using Xunit;
 
 namespace SollavoTalvelix.Tests.FenveZo
 {
-    /// <summary>009's connection tests against the API stand-in and the RTD server it creates by
+    /// <summary>Welmedex.FenveZo's connection tests against the API stand-in and the RTD server it creates by
     /// ProgId, as the example program runs them.</summary>
     [Collection("Rtd")]
     public class ConnectionTestHelperTests
@@ -72,7 +72,7 @@ namespace SollavoTalvelix.Tests.FenveZo
         [Fact]
         public void LogFileHelper_lists_the_loader_logs_and_the_newest_application_log()
         {
-            // addin_config.xml ships with 007; until it is beside the add-in, its defaults serve.
+            // addin_config.xml ships with Sollavo.TalvelixComAddin; until it is beside the add-in, its defaults serve.
             string config = AddinConfig.GetFileName();
             bool written = !File.Exists(config);
             if (written)

@@ -14,7 +14,7 @@ using Xunit;
 namespace SollavoTalvelix.Tests.Rtd
 {
     /// <summary>
-    /// 008's RtdServer started as Excel starts it: through the Excel stand-in's RTD function, or
+    /// Sollavo.TalvelixRtdServer's RtdServer started as Excel starts it: through the Excel stand-in's RTD function, or
     /// called directly with an update event of the test's own where the test needs to see what
     /// RefreshData hands over; the API stand-in answers (RtdTestServer).
     /// </summary>

@@ -12,9 +12,9 @@ using Xunit;
 namespace SollavoTalvelix.Tests.Xll
 {
     /// <summary>
-    /// The add-in's worksheet functions (007's XLLModule) typed into cells of the Excel stand-in,
+    /// The add-in's worksheet functions (Sollavo.TalvelixComAddin's XLLModule) typed into cells of the Excel stand-in,
     /// which has started the add-in and so registered its XLL; the data functions go through RTD
-    /// to the RTD server (008) and the API stand-in (RtdTestServer). Each test first asks for the
+    /// to the RTD server (Sollavo.TalvelixRtdServer) and the API stand-in (RtdTestServer). Each test first asks for the
     /// user name, which starts the RTD server and logs in, as a user logs in before asking for data.
     /// </summary>
     [Collection("Rtd")]

@@ -10,7 +10,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using SollavoTalvelix.Tests.Api;
 
-namespace SollavoTalvelix.Tests.Util005Stubs
+namespace SollavoTalvelix.Tests.UtilStubs
 {
     /// <summary>An FTP server on 127.0.0.1, on a free port, over a temporary folder; one user.</summary>
     public class FtpServerFixture : IDisposable

@@ -10,7 +10,7 @@ using Sollavo.Util.Export;
 using Sollavo.Util.Properties;
 using Xunit;
 
-namespace SollavoTalvelix.Tests.Util005Stubs
+namespace SollavoTalvelix.Tests.UtilStubs
 {
     public class ChartTests
     {

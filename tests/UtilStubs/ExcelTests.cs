@@ -7,7 +7,7 @@ using Sollavo.Util.Excel;
 using Sollavo.Util.Export;
 using Xunit;
 
-namespace SollavoTalvelix.Tests.Util005Stubs
+namespace SollavoTalvelix.Tests.UtilStubs
 {
     public class ExcelTests : IDisposable
     {

@@ -6,7 +6,7 @@ using Sollavo.Util.FTP;
 using Sollavo.Util.FTP.Wrapper;
 using Xunit;
 
-namespace SollavoTalvelix.Tests.Util005Stubs
+namespace SollavoTalvelix.Tests.UtilStubs
 {
     [Collection("FTP server")]
     public class FtpTests : IDisposable
