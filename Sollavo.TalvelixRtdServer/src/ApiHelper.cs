@@ -1198,7 +1198,7 @@ namespace Sollavo.TalvelixRtdServer
 				
 				// StatusDuration and StatusStartTime are read with .Value, so a STOPPING header
 				// must carry both. A missing value throws InvalidOperationException.
-				int durationSeconds = (int) header.StatusDuration.Value;
+				int durationMinutes = (int) header.StatusDuration.Value;
 				string message = header.StatusMessage;
 				DateTime startTime = (DateTime) header.StatusStartTime.Value;
 				TimeSpan elapsedTime = DateTime.Now - startTime;
@@ -1207,7 +1207,7 @@ namespace Sollavo.TalvelixRtdServer
 				// minutes, and the whole minutes elapsed are taken from it.
 				// The result is compared against the configured trigger list, so only exact
 				// matches produce a warning.
-				int minutesUntilShutdown = durationSeconds - (int) elapsedTime.TotalMinutes;
+				int minutesUntilShutdown = durationMinutes - (int) elapsedTime.TotalMinutes;
 
 				// Remembering the last minute value shown means each trigger fires once, even
 				// though heartbeats arrive many times within the same minute.
