@@ -81,13 +81,13 @@ namespace Sollavo.TalvelixAddin
             
             Thread.Sleep(100);
             base.Commit(savedState);
-            string strMyDocumentGARRALINTalvelixToolkit = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), PRODUCT_NAME);
-            logMessage(string.Format("Personal Toolkit folder: '{0}'", strMyDocumentGARRALINTalvelixToolkit));
+            string personalToolkitFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), PRODUCT_NAME);
+            logMessage(string.Format("Personal Toolkit folder: '{0}'", personalToolkitFolder));
             // An existing folder is left untouched.
-            if (!Directory.Exists(strMyDocumentGARRALINTalvelixToolkit))
+            if (!Directory.Exists(personalToolkitFolder))
             {
                 logMessage("Personal Toolkit folder not found");
-                Directory.CreateDirectory(strMyDocumentGARRALINTalvelixToolkit);
+                Directory.CreateDirectory(personalToolkitFolder);
                 logMessage("Personal Toolkit folder created");
             }
 

@@ -17,25 +17,25 @@ namespace Sollavo.TalvelixApiCommon
         /// </summary>
         public static bool isElementApplicable(string clientType, Sollavo.Util.Properties.IElement element)
         {
-            bool flag = false;
-            bool flag2 = !string.IsNullOrEmpty(clientType);
+            bool isApplicable = false;
+            bool hasClientType = !string.IsNullOrEmpty(clientType);
             if (!string.IsNullOrEmpty(element.ClientType))
             {
-                // The flag2 inside the second clause is always true there, so this reduces to: no
-                // client type given, or one that is not "NONE".
-                if (!flag2 || (flag2 && (string.Compare(clientType, "NONE", StringComparison.InvariantCultureIgnoreCase) != 0)))
+                // The hasClientType inside the second clause is always true there, so this reduces
+                // to: no client type given, or one that is not "NONE".
+                if (!hasClientType || (hasClientType && (string.Compare(clientType, "NONE", StringComparison.InvariantCultureIgnoreCase) != 0)))
                 {
-                    if (flag2)
+                    if (hasClientType)
                     {
-                        flag = element.ClientType.ToUpper().Contains(clientType);
+                        isApplicable = element.ClientType.ToUpper().Contains(clientType);
                     }
                 }
             }
             else
             {
-                flag = true;
+                isApplicable = true;
             }
-            return flag;
+            return isApplicable;
         }
 
         /// <summary>

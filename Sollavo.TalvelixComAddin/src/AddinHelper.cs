@@ -750,7 +750,7 @@ namespace Sollavo.TalvelixComAddin
         /// </summary>
         /// <param name="formulaParams">Formula to be updated</param>
         /// <param name="rank">Ranking value</param>
-        private static void getUpdatedRankValue(ref TalvelixFormulaParams formulaParams, int rank)
+        private static void updateRankValue(ref TalvelixFormulaParams formulaParams, int rank)
         {
             String matchPattern = "Rank=([0-9]+)";
             String cellRefRankOnwards = "Rank=\"&";
@@ -1790,7 +1790,7 @@ namespace Sollavo.TalvelixComAddin
 
             for (int i = rank; i < max; i++)
             {
-                getUpdatedRankValue(ref formulaParams, i);
+                updateRankValue(ref formulaParams, i);
 
                 if (horizontal)
                 {
@@ -1801,7 +1801,7 @@ namespace Sollavo.TalvelixComAddin
                     arrayData[0, i - rank] = formulaParams.ToString();
                 }
 
-                // The identifier is reset after each formula because getUpdatedRankValue edits it
+                // The identifier is reset after each formula because updateRankValue edits it
                 // in place.
                 formulaParams.Identifier.Value = origValue;
                 formulaParams.Identifier.IsLiteral = origIsLiteral;
@@ -1858,7 +1858,7 @@ namespace Sollavo.TalvelixComAddin
 
             for (int i = rank; i < max; i++)
             {
-                getUpdatedRankValue(ref formulaParams, i);
+                updateRankValue(ref formulaParams, i);
 
                 // Write this formula
                 ret = WriteToCell(activeWindow.ActiveCell, formulaParams.ToString(), isDateValue);

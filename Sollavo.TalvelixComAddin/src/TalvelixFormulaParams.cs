@@ -407,7 +407,7 @@ namespace Sollavo.TalvelixComAddin
             string value = trimmedParam;
             // Unless forced, only text wholly inside one pair of quotes is literal. "PX" is
             // literal, while PX and A1 are references.
-            bool litOrRef = forceIsLiteral ? forceIsLiteral : ExcelValueIsLiteral(value);
+            bool isLiteral = forceIsLiteral ? forceIsLiteral : ExcelValueIsLiteral(value);
 
             // One leading and one trailing quote are stripped, so literals are stored bare and
             // ToString adds the quotes back.
@@ -420,7 +420,7 @@ namespace Sollavo.TalvelixComAddin
               value = value.Remove(value.Length - 1, 1);
             }
 
-              TalvelixFormulaParam param = new TalvelixFormulaParam(value, litOrRef);
+              TalvelixFormulaParam param = new TalvelixFormulaParam(value, isLiteral);
 
             switch (field)
             {
@@ -431,15 +431,15 @@ namespace Sollavo.TalvelixComAddin
                 // TICKER=ABC;MARKET=XYZ gives InstrumentIdType TICKER, InstrumentId ABC and Market
                 // XYZ. Keys match in any case, and the id type keeps the spelling typed.
                 string[] identifierParts = value.Split(';');
-                if (litOrRef)
+                if (isLiteral)
                 {
-                  formulaParams.Identifier = new TalvelixFormulaParam(value, litOrRef);
+                  formulaParams.Identifier = new TalvelixFormulaParam(value, isLiteral);
                 }
                 else
                 {
                   // A reference identifier keeps its quotes, so an expression such as "ISIN="&A1
                   // is written back unchanged by ToString, which emits references bare.
-                  formulaParams.Identifier = new TalvelixFormulaParam(trimmedParam, litOrRef);
+                  formulaParams.Identifier = new TalvelixFormulaParam(trimmedParam, isLiteral);
                 }
 
                 if (identifierParts.Length > 0)
@@ -553,7 +553,7 @@ namespace Sollavo.TalvelixComAddin
                   // Always assigned on success, with a null value when no INSTRUMENTTYPE key was
                   // given, and the setter then normalises it. The literal flag is that of the
                   // whole identifier segment.
-                  formulaParams.InstrumentType = new TalvelixFormulaParam(instrumentType, litOrRef);
+                  formulaParams.InstrumentType = new TalvelixFormulaParam(instrumentType, isLiteral);
 
                 }
                 break;

@@ -41,18 +41,18 @@ namespace Sollavo.TalvelixApiCommon.DataModel
 		/// </summary>
 		public ApiAvailableValue Clone()
 		{
-			ApiAvailableValue identifier = new ApiAvailableValue();
-			identifier.Name = m_name;
-			identifier.DisplayName = m_displayName;
-            identifier.Description = m_description;
-			identifier.VersionAltered = m_versionAltered;
-			identifier.VersionIntroduced = m_versionIntroduced;
-			identifier.Product = m_product;
-			identifier.Parent = m_parent;
-			identifier.Hidden = m_hidden;
-			identifier.SingleDateOnly = m_singleDateOnly;
-			identifier.ClientType = m_clientType;
-			return identifier;
+			ApiAvailableValue clone = new ApiAvailableValue();
+			clone.Name = m_name;
+			clone.DisplayName = m_displayName;
+            clone.Description = m_description;
+			clone.VersionAltered = m_versionAltered;
+			clone.VersionIntroduced = m_versionIntroduced;
+			clone.Product = m_product;
+			clone.Parent = m_parent;
+			clone.Hidden = m_hidden;
+			clone.SingleDateOnly = m_singleDateOnly;
+			clone.ClientType = m_clientType;
+			return clone;
 		}
 
         /// <summary>

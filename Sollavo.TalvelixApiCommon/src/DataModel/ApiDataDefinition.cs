@@ -178,16 +178,16 @@ namespace Sollavo.TalvelixApiCommon.DataModel
             // True if at least one supported identifier type allows ranking.
             get
             {
-                bool itms = false;
+                bool supportsRanking = false;
                 foreach (ApiIdentifier identifier in m_identifierTypes.Values)
                 {
                     if (identifier.SupportsRanking)
                     {
-                        itms = true;
+                        supportsRanking = true;
                         break;
                     }
                 }
-                return itms;
+                return supportsRanking;
             }
         }
 

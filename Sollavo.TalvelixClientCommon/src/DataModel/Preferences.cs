@@ -91,7 +91,7 @@ namespace Sollavo.TalvelixClientCommon.DataModel
         //The number of instruments to process each batch.  A value of -1 will be ignored.
         private int m_queryBatchSize = -1;
 
-        //The timeout in seconds for a query.  A value of -1 will be ignored.
+        //The timeout in milliseconds for a query.  A value of -1 will be ignored.
         private int m_queryTimeout = -1;
 
         // temporary URL points to live chat site

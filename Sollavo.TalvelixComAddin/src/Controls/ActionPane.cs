@@ -585,10 +585,9 @@ namespace Sollavo.TalvelixComAddin.Controls
 
                         for (int row = 1; row <= m_maxSearchRank; row++)
                         {
-                            string dxgTalvelixId = null;
-                            dxgTalvelixId = string.Format("=dxg(\"{0}={1};Rank={2};InstrumentType={3}\",\"Search.DXLID\")", idType, txtSearchValue.Text, row, instType);
+                            string dxlIdFormula = string.Format("=dxg(\"{0}={1};Rank={2};InstrumentType={3}\",\"Search.DXLID\")", idType, txtSearchValue.Text, row, instType);
 
-                            AddinHelper.WriteToHiddenCell(AddinHelper.SearchSheet, row, DXLID_COL, dxgTalvelixId);
+                            AddinHelper.WriteToHiddenCell(AddinHelper.SearchSheet, row, DXLID_COL, dxlIdFormula);
                         }
 
                         for (int row = 1; row <= m_maxSearchRank; row++)
@@ -3145,22 +3144,22 @@ namespace Sollavo.TalvelixComAddin.Controls
                                         break;
                                     case ApiDataType.Instrument:
                                     case ApiDataType.RelatedCorps:
-                                        string p2 = this.GetCleanIdentifier(ctlAPId.Identifier);
+                                        string cleanIdentifier = this.GetCleanIdentifier(ctlAPId.Identifier);
 
-                                        if (cmbInstrumentType.Enabled && !p2.Contains(";") && !p2.Contains("=") && (cmbInstrumentType.SelectedItem as ApiAvailableValue).Name != INSTRUMENT_TYPES_ALL_INSTRUMENTS)
+                                        if (cmbInstrumentType.Enabled && !cleanIdentifier.Contains(";") && !cleanIdentifier.Contains("=") && (cmbInstrumentType.SelectedItem as ApiAvailableValue).Name != INSTRUMENT_TYPES_ALL_INSTRUMENTS)
                                         {
                                             if (m_identifierIsLiteral)
                                             {
-                                                leanIdentifier = string.Format("ANY={0}", p2);
+                                                leanIdentifier = string.Format("ANY={0}", cleanIdentifier);
                                             }
                                             else
                                             {
-                                                leanIdentifier = string.Format("\"ANY=\"&{0}&\"\"", p2);
+                                                leanIdentifier = string.Format("\"ANY=\"&{0}&\"\"", cleanIdentifier);
                                             }
                                         }
                                         else
                                         {
-                                            leanIdentifier = p2;
+                                            leanIdentifier = cleanIdentifier;
                                         }
                                         break;
                                     case ApiDataType.Market:
@@ -3395,56 +3394,56 @@ namespace Sollavo.TalvelixComAddin.Controls
                                         break;
                                     case ApiDataType.Instrument:
                                     case ApiDataType.RelatedCorps:
-                                        string p = this.GetCleanIdentifier(ctlInstrumentId.Identifier);
-                                        if (!p.Contains(";") && !p.Contains("="))
+                                        string cleanIdentifier = this.GetCleanIdentifier(ctlInstrumentId.Identifier);
+                                        if (!cleanIdentifier.Contains(";") && !cleanIdentifier.Contains("="))
                                         {
-                                            string cmdInstrumentType = INSTRUMENT_TYPES_ALL_INSTRUMENTS;
+                                            string instrumentType = INSTRUMENT_TYPES_ALL_INSTRUMENTS;
 
                                             if (cmbInstrumentType.Enabled && (cmbInstrumentType.SelectedItem as ApiAvailableValue).Name != INSTRUMENT_TYPES_ALL_INSTRUMENTS)
                                             {
                                                 switch ((cmbInstrumentType.SelectedItem as ApiAvailableValue).Name)
                                                 {
                                                     case INSTRUMENT_TYPES_US_EQUITIES:
-                                                        cmdInstrumentType = INSTRUMENT_TYPES_US_EQUITIES;
+                                                        instrumentType = INSTRUMENT_TYPES_US_EQUITIES;
                                                         break;
                                                     case INSTRUMENT_TYPES_EURO_EQUITIES:
-                                                        cmdInstrumentType = INSTRUMENT_TYPES_EURO_EQUITIES;
+                                                        instrumentType = INSTRUMENT_TYPES_EURO_EQUITIES;
                                                         break;
                                                     case INSTRUMENT_TYPES_ALL_EQUITIES:
-                                                        cmdInstrumentType = INSTRUMENT_TYPES_ALL_EQUITIES;
+                                                        instrumentType = INSTRUMENT_TYPES_ALL_EQUITIES;
                                                         break;
                                                     case INSTRUMENT_TYPES_ALL_BONDS:
-                                                        cmdInstrumentType = INSTRUMENT_TYPES_ALL_BONDS;
+                                                        instrumentType = INSTRUMENT_TYPES_ALL_BONDS;
                                                         break;
                                                 }
                                             }
 
                                             if (m_identifierIsLiteral)
                                             {
-                                                if (cmdInstrumentType != INSTRUMENT_TYPES_ALL_INSTRUMENTS)
+                                                if (instrumentType != INSTRUMENT_TYPES_ALL_INSTRUMENTS)
                                                 {
-                                                    leanIdentifier = string.Format("ANY={0};InstrumentType={1}", p, cmdInstrumentType);
+                                                    leanIdentifier = string.Format("ANY={0};InstrumentType={1}", cleanIdentifier, instrumentType);
                                                 }
                                                 else
                                                 {
-                                                    leanIdentifier = string.Format("ANY={0}", p);
+                                                    leanIdentifier = string.Format("ANY={0}", cleanIdentifier);
                                                 }
                                             }
                                             else
                                             {
-                                                if (cmdInstrumentType != INSTRUMENT_TYPES_ALL_INSTRUMENTS)
+                                                if (instrumentType != INSTRUMENT_TYPES_ALL_INSTRUMENTS)
                                                 {
-                                                    leanIdentifier = string.Format("\"ANY=\"&{0}&\";InstrumentType={1}\"", p, cmdInstrumentType);
+                                                    leanIdentifier = string.Format("\"ANY=\"&{0}&\";InstrumentType={1}\"", cleanIdentifier, instrumentType);
                                                 }
                                                 else
                                                 {
-                                                    leanIdentifier = string.Format("\"ANY=\"&{0}&\"\"", p);
+                                                    leanIdentifier = string.Format("\"ANY=\"&{0}&\"\"", cleanIdentifier);
                                                 }
                                             }
                                         }
                                         else
                                         {
-                                            leanIdentifier = p;
+                                            leanIdentifier = cleanIdentifier;
                                         }
                                         break;
                                     case ApiDataType.Market:

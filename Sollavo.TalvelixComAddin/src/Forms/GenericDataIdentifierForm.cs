@@ -855,14 +855,14 @@ namespace Sollavo.TalvelixComAddin.Forms {
         /// </summary>
         /// <param name="buttonRef">Button which controls toggle between a cell reference (read-onlytext box) and a combobox.</param>
         private void setCellReferenceMode(ReferenceButton buttonRef) {
-            string textboxName = _referencedControls[buttonRef.Name.Replace("_button", "")];
-            Control[] controls = Controls.Find(textboxName, false);
+            string comboBoxName = _referencedControls[buttonRef.Name.Replace("_button", "")];
+            Control[] controls = Controls.Find(comboBoxName, false);
 
             if (controls.Length > 0) {
                 Control comboBox = controls[0];
-                string combotName = _referencedControls[comboBox.Name + "_text"];
+                string textBoxName = _referencedControls[comboBox.Name + "_text"];
 
-                controls = Controls.Find(combotName, false);
+                controls = Controls.Find(textBoxName, false);
 
                 if (controls.Length > 0) {
                     TextBox text = controls[0] as TextBox;

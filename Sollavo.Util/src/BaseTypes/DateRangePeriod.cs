@@ -252,10 +252,10 @@ namespace Sollavo.Util.BaseTypes
         private static DateRangePeriod findByName(string name)
         {
             // Case-insensitive match using the current culture's lower-casing.
-            string _name = name.ToLower();
+            string lowerName = name.ToLower();
             for (int i = 0; i < s_chartPeriods.Count; i++)
             {
-                if (((DateRangePeriod)s_chartPeriods[i]).Name.ToLower() == _name)
+                if (((DateRangePeriod)s_chartPeriods[i]).Name.ToLower() == lowerName)
                 {
                     return (DateRangePeriod)s_chartPeriods[i];
                 }

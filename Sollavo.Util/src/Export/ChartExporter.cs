@@ -27,11 +27,11 @@ namespace Sollavo.Util.Export
 			
 			foreach(Dundas.Charting.WebControl.Chart theChart in values) 
 			{
-				MemoryStream strImage  = new MemoryStream();
-				theChart.Save(strImage);			
-				strImage.Position = 0;
-				bytes = new byte[strImage.Length];
-				strImage.Read(bytes, 0, bytes.Length);
+				MemoryStream imageStream  = new MemoryStream();
+				theChart.Save(imageStream);			
+				imageStream.Position = 0;
+				bytes = new byte[imageStream.Length];
+				imageStream.Read(bytes, 0, bytes.Length);
 			
 				// Maximum compression, applied to the entries that follow.
 				zipStream.SetLevel(9);

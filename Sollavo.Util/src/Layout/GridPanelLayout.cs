@@ -604,11 +604,11 @@ namespace Sollavo.Util.Layout
 		private bool doesLayoutableFitAtPosition(ILayoutable layoutable, GridPosition pos)
 		{
 			Size size = layoutable.getPreferredSize();
-			int cols = 1;
-			int rows = getRequiredCols(size.Width);
+			int requiredRows = 1;
+			int requiredCols = getRequiredCols(size.Width);
 
-			if (pos.Col + rows > m_cols) return false;
-			if (pos.Row + cols > m_rows) return false;
+			if (pos.Col + requiredCols > m_cols) return false;
+			if (pos.Row + requiredRows > m_rows) return false;
 
 			return true;
 		}

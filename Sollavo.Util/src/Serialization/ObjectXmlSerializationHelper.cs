@@ -268,8 +268,8 @@ namespace Sollavo.Util.Serialization {
         private static T loadFromBinaryFormat(string path, IsolatedStorageFile isolatedStorageFolder) {
             T obj = null;
             using (FileStream fs = createFileStream(isolatedStorageFolder, path)) {
-                BinaryFormatter command = new BinaryFormatter();
-                obj = command.Deserialize(fs) as T;
+                BinaryFormatter formatter = new BinaryFormatter();
+                obj = formatter.Deserialize(fs) as T;
             }
             return obj;
         }
@@ -355,8 +355,8 @@ namespace Sollavo.Util.Serialization {
 
         private static void saveToBinaryFormat(T serializableObject, string path, IsolatedStorageFile isolatedStorageFolder) {
             using (FileStream fs = createFileStream(isolatedStorageFolder, path)) {
-                BinaryFormatter command = new BinaryFormatter();
-                command.Serialize(fs, serializableObject);
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(fs, serializableObject);
             }
         }
         #endregion

@@ -268,15 +268,15 @@ namespace Sollavo.Util.Cache.XML
 
                         // Passing true empties an existing cache whose MaxCacheSize has dropped to
                         // zero or below.
-                        Cache m_cache = getCache(config, true);
+                        Cache cache = getCache(config, true);
 
-                        if (m_cache != null)
+                        if (cache != null)
                         {
-                            lock (m_cache)
+                            lock (cache)
                             {
                                 CacheItem cacheItem = null;
 
-                                if (m_cache.TryGetValue(cacheKey, out cacheItem))
+                                if (cache.TryGetValue(cacheKey, out cacheItem))
                                 {
                                     data = cacheItem.Data;
                                 }
@@ -328,9 +328,9 @@ namespace Sollavo.Util.Cache.XML
                 return null;
             }
             string sourceKey = getSourceKey(config, dataKey);
-            Cache m_cache = getCache(config);
+            Cache cache = getCache(config);
 
-            if (m_cache != null)
+            if (cache != null)
             {
                 CacheItem cacheItem = null;
                 CacheKey cacheKey = new CacheKey()
@@ -338,9 +338,9 @@ namespace Sollavo.Util.Cache.XML
                     Key = sourceKey,
                     DataKey = dataKey
                 };
-                lock (m_cache)
+                lock (cache)
                 {
-                    if (m_cache.TryGetValue(cacheKey, out cacheItem))
+                    if (cache.TryGetValue(cacheKey, out cacheItem))
                     {
                         data = cacheItem.Data;
                     }
@@ -501,11 +501,11 @@ namespace Sollavo.Util.Cache.XML
                         
                         data = new XMLData(documentNavigator, config, context);
 
-                        Cache m_cache = getCache(config);
-                        if (m_cache != null)
+                        Cache cache = getCache(config);
+                        if (cache != null)
                         {
                             CacheItem cacheItem = new CacheItem() { Data = data, LastRefreshTime = DateTime.UtcNow };
-                            lock (m_cache)
+                            lock (cache)
                             {
                                 string key = getSourceKey(config, dataKey);
 
@@ -517,13 +517,13 @@ namespace Sollavo.Util.Cache.XML
 
                                 // Replaces rather than adds, so a reload overwrites the entry for
                                 // the same key.
-                                if (m_cache.ContainsKey(cacheKey))
+                                if (cache.ContainsKey(cacheKey))
                                 {
-                                    m_cache[cacheKey] = cacheItem;
+                                    cache[cacheKey] = cacheItem;
                                 }
                                 else
                                 {
-                                    m_cache.Add(cacheKey, cacheItem);
+                                    cache.Add(cacheKey, cacheItem);
                                 }
                             }
                             
@@ -557,17 +557,17 @@ namespace Sollavo.Util.Cache.XML
         /// </summary>
         private Cache getCache(XMLDataSourceConfig sourceConfig,  bool clearIfDisabled = false)
         {
-            Cache m_cache = null;
+            Cache cache = null;
 
             lock (m_cacheMap)
             {
-                bool cacheExists = m_cacheMap.TryGetValue(sourceConfig.Name, out m_cache);
+                bool cacheExists = m_cacheMap.TryGetValue(sourceConfig.Name, out cache);
 
                 if ( cacheExists && clearIfDisabled && sourceConfig.MaxCacheSize <= 0)
                 {
-                    lock (m_cache)
+                    lock (cache)
                     {
-                        m_cache.Clear();
+                        cache.Clear();
                     }
                 }
                 if (!cacheExists)
@@ -575,14 +575,14 @@ namespace Sollavo.Util.Cache.XML
                     int capacity = Math.Max(1, sourceConfig.MaxCacheSize);
                     if (capacity > 0)
                     {
-                        m_cache = new Cache(capacity);
-                        m_cacheMap.Add(sourceConfig.Name, m_cache);
+                        cache = new Cache(capacity);
+                        m_cacheMap.Add(sourceConfig.Name, cache);
                     }
                 }
 
             }
 
-            return m_cache;
+            return cache;
 
 
         }
