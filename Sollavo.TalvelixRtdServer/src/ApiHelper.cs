@@ -1198,9 +1198,8 @@ namespace Sollavo.TalvelixRtdServer
 				
 				// StatusDuration and StatusStartTime are read with .Value, so a STOPPING header
 				// must carry both. A missing value throws InvalidOperationException.
-				int durationMinutes = (int) header.StatusDuration.Value;
-				string message = header.StatusMessage;
-				DateTime startTime = (DateTime) header.StatusStartTime.Value;
+				int durationMinutes = header.StatusDuration.Value;
+				DateTime startTime = header.StatusStartTime.Value;
 				TimeSpan elapsedTime = DateTime.Now - startTime;
 
 				// The start time and duration come from the status header; the duration is in

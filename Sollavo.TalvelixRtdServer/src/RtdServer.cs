@@ -1318,8 +1318,7 @@ namespace Sollavo.TalvelixRtdServer
                 {
                     foreach (Topic topic in m_sysInfoRefreshTopics)
                     {
-                        object sysInfoResult = getSystemInfoResult(topic);
-                        topic.Result = sysInfoResult;
+                        topic.Result = getSystemInfoResult(topic);
                         lock (m_sysInfoResults)
                         {
                             m_sysInfoResults.Add(topic);
@@ -1566,7 +1565,7 @@ namespace Sollavo.TalvelixRtdServer
         {
             get 
             {
-                return m_apiHelper != null ? ((ApiHelper)m_apiHelper).Logger : null;
+                return m_apiHelper != null ? m_apiHelper.Logger : null;
             }
         }
 

@@ -4062,7 +4062,7 @@ namespace Sollavo.TalvelixComAddin.Controls
                     {
                         this.cmbFunctions.Items.Add( method );
 
-                        if ((object)activeItem == method)
+                        if (activeItem == method)
                         {
                             activeIndex = cmbFunctions.Items.Count - 1;
                         }

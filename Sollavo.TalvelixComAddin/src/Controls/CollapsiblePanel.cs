@@ -691,16 +691,16 @@ namespace Sollavo.TalvelixComAddin.Controls
                 switch (cmbRangeType.SelectedItem.ToString())
                 {
                     case "Days":
-                        numRange = (int)ts.Days;
+                        numRange = ts.Days;
                         break;
                     case "Weeks":
-                        numRange = (int)(ts.Days / 7);
+                        numRange = ts.Days / 7;
                         break;
                     case "Months":
-                        numRange = (int)(ts.Days / 30);
+                        numRange = ts.Days / 30;
                         break;
                     case "Quarters":
-                        numRange = (int)(ts.Days / 90);
+                        numRange = ts.Days / 90;
                         break;
                     // The designer lists only the four types above.
                     default:

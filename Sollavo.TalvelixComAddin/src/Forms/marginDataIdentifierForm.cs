@@ -378,16 +378,14 @@ namespace Sollavo.TalvelixComAddin.Forms
                 {
                     if (this.RankTypeIsCellReference)
                     {
-                        string val = this.txtRankTypeReference.Text;
-                        return val;
+                        return this.txtRankTypeReference.Text;
                     }
 
                     ImageComboItem ici = this.cmbRankType.SelectedItem as ImageComboItem;
                     if (ici != null && ici.Item is MarginDisplayItem)
                     {
                         // Returns the RankType key, not the trimmed display text.
-                        string val = ((MarginDisplayItem)(ici.Item)).RankMaximum.RankType.ToString();
-                        return val;
+                        return ((MarginDisplayItem)(ici.Item)).RankMaximum.RankType.ToString();
                     }
                 }
                 catch
@@ -404,8 +402,7 @@ namespace Sollavo.TalvelixComAddin.Forms
             {
                 if (this.RankIsCellReference)
                 {
-                    string val = this.numRank.CellReference;
-                    return val;
+                    return this.numRank.CellReference;
                 }
                 else
                 {

@@ -132,7 +132,7 @@ namespace Sollavo.Util.BaseTypes
 			if(lhs.m_internalValueArray != null)
 			{
 				// exlusive or -- (a ^ b) are all the bits that are not shared -- this should be equal to 0
-				BitArray temp = (BitArray) (lhs.m_internalValueArray.Clone() as BitArray);
+				BitArray temp = (BitArray) lhs.m_internalValueArray.Clone();
 				temp.Xor(rhs.m_internalValueArray);
 				for(int i=0; i < temp.Length; i++)
 					if(temp.Get(i))

@@ -14,8 +14,7 @@ namespace Sollavo.Util.Cache {
         //
 
         public DateTime getSourceUpdateDate(ICacheBucket bucket) {
-            DateTime before = DateTime.MinValue;
-            return before.AddDays(1.0);
+            return DateTime.MinValue.AddDays(1.0);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Sollavo.Util.Cache.XML
 		public static XMLDataConfig getInstance()
 		{
             s_instance = (XMLDataConfig)Configuration.Config.checkInstance(s_instance);
-			return (XMLDataConfig)s_instance;
+			return s_instance;
 		}
 
         public override Configuration.Config load()
