@@ -23,7 +23,7 @@ namespace Sollavo.TalvelixApiCommon
             {
                 // The hasClientType inside the second clause is always true there, so this reduces
                 // to: no client type given, or one that is not "NONE".
-                if (!hasClientType || (hasClientType && (string.Compare(clientType, "NONE", StringComparison.InvariantCultureIgnoreCase) != 0)))
+                if (!hasClientType || (hasClientType && (string.Compare(clientType, CLIENT_TYPE_NONE, StringComparison.InvariantCultureIgnoreCase) != 0)))
                 {
                     if (hasClientType)
                     {

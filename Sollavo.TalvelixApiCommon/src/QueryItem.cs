@@ -120,10 +120,10 @@ namespace Sollavo.TalvelixApiCommon
                 {
                     if (!isFirst)
                     {
-                        sb.Append('|');
+                        sb.Append(IDENTIFIER_SEPARATOR);
                     }
                     sb.Append(id.Type.ToUpper());
-                    sb.Append(':');
+                    sb.Append(TYPE_VALUE_SEPARATOR);
                     sb.Append(id.Value.ToUpper());
                     isFirst = false;
                 }

@@ -1386,7 +1386,7 @@ namespace Sollavo.TalvelixRtdServer
 				RtdLogging.LogMessage(Logger, Level.Config, "RtdConfig.OfflineReminderFrequencyInMilliseconds : " + RtdConfig.Instance.OfflineReminderFrequencyInMilliseconds);
 				RtdLogging.LogMessage(Logger, Level.Config, "RtdConfig.ProductDisplayName : " + RtdConfig.Instance.ProductDisplayName);
 				RtdLogging.LogMessage(Logger, Level.Config, "RtdConfig.QueryBatchSize : " + (Preferences.getInstance() == null ? Convert.ToDecimal(RtdLocalConfig.Instance.QueryBatchSize)
-					: Preferences.getInstance().QueryBatchSize == -1 ? RtdLocalConfig.Instance.QueryBatchSize : Preferences.getInstance().QueryBatchSize));
+					: Preferences.getInstance().QueryBatchSize == (int)QueryBatchSize.UNKNOWN_BATCH_SIZE ? RtdLocalConfig.Instance.QueryBatchSize : Preferences.getInstance().QueryBatchSize));
 				RtdLogging.LogMessage(Logger, Level.Config, "RtdConfig.RefreshLagInMilliseconds : " + RtdConfig.Instance.RefreshLagInMilliseconds);
 				RtdLogging.LogMessage(Logger, Level.Config, "RtdConfig.RefreshLagPendingCountOverride : " + RtdConfig.Instance.RefreshLagPendingCountOverride);
 				RtdLogging.LogMessage(Logger, Level.Config, "RtdConfig.RefreshTimerFrequencyInMilliseconds : " + RtdConfig.Instance.RefreshTimerFrequencyInMilliseconds);

@@ -746,7 +746,7 @@ namespace Sollavo.TalvelixRtdServer
                 return false;
             }
 
-            string method = Strings.GetValue(0) as string;
+            string method = Strings.GetValue(TopicValueIndices.METHOD_NAME) as string;
 
             if (method == null || !FieldConfig.getInstance(false).isValidMethod(method))
             {
@@ -755,20 +755,20 @@ namespace Sollavo.TalvelixRtdServer
             }
             // The method name is compared with case sensitivity here, unlike the other method
             // comparisons in this class.
-            if (method == "Rates" && Strings.GetValue(5).ToString().ToUpper() != "CURRENCYISO")
+            if (method == "Rates" && Strings.GetValue(TopicValueIndices.FIRST_ID_TYPE).ToString().ToUpper() != "CURRENCYISO")
             {
                 errorMessage = "#DX: INSUFFICIENT PARAMETERS SPECIFIED#";
                 return false;
             }
 
-            string fieldName = Strings.GetValue(2) as string;
+            string fieldName = Strings.GetValue(TopicValueIndices.FIELD_NAME) as string;
             if (fieldName == null || fieldName.Length == 0)
             {
                 errorMessage = "#DX: NO FIELD NAME SPECIFIED#";
                 return false;
             }
 
-            string idType = Strings.GetValue(5) as string;
+            string idType = Strings.GetValue(TopicValueIndices.FIRST_ID_TYPE) as string;
             string identifier = Strings.GetValue(6) as string;
             if (String.IsNullOrEmpty(idType))
             {
@@ -786,7 +786,7 @@ namespace Sollavo.TalvelixRtdServer
                 return false;
             }
 
-            string dateString = Strings.GetValue(1) as string;
+            string dateString = Strings.GetValue(TopicValueIndices.DATE) as string;
             // The date string decides queryDate. The caller compares it with QueryDate.DATE_LATEST
             // to choose between the refresh path and the completed path.
             queryDate = DataConversionHelper.getDateFromString(dateString);
