@@ -1455,7 +1455,7 @@ namespace Sollavo.TalvelixRtdServer
 			} while (xlWindowHandle != IntPtr.Zero && tempPid != pid);
 
 			// if xl window handle not found, set the window handle to the desktop
-			// so the login window is parented to the desktop window - done for citrix (LM-1207)
+			// so the login window is parented to the desktop window - needed under Citrix
 			if (tempPid != (uint) pid) 
 			{
 				xlWindowHandle = desktopHwnd;

@@ -114,7 +114,7 @@ namespace Sollavo.TalvelixRtdServer
 
         private int m_refreshTimerFrequencyInMilliseconds = 1800000; //30 minutes
         private int m_unresolvedRetryFrequencyInMilliseconds = 300000; //5 minutes
-        private int m_refreshLagPendingCountOverride = 10000; //See Redmine 4335
+        private int m_refreshLagPendingCountOverride = 10000;
         private int m_queryBatchSize = 1000;
         private int m_queryTimeout = 1800000;
 
@@ -123,42 +123,42 @@ namespace Sollavo.TalvelixRtdServer
 
         private string m_productDisplayName = "ObreNex Toolkit";
 
-        //added for Redmine 3765.
+        // Limit warnings
         private int m_limitWarningTimeLimitMinutes = 30;
 
-        //added for Redmine 3790
+        // Log levels
         private string m_logFileLevel = "Info";
         private string m_logEventLogLevel = "Exception";
 
-        //added for Redmine 4021
+        // Allowed methods; server start retry
         private List<string> m_allowedMethodNames = new List<string>();
         private int m_retryServerStartFrequencyInMilliseconds = 60000; //60 seconds
 
-        // added for RDWB-5240, MULTI-RTD
+        // Offline reminder and server health check
         private int m_offlineReminderFrequencyInMilliseconds = 1800000; //30 minutes
         private int m_serverHealthCheckFrequencyInMilliseconds = 60000; //60 seconds
         private bool m_showOfflineReminder = true;
 
-        //added for Redmine 5604
+        // Shutdown warnings
         private List<int> m_shutdownWarningTriggers = new List<int>();
         private string m_shutdownWarningMessage = string.Empty;
         private string m_shutdownFinishedMessage = string.Empty;
 
         private int m_maxRetryAttempts = 3;
 
-        //added for Redmine 4797
+        // HTTP compression
         private bool m_enableHttpCompression;
 
-        //RDWB-3452
+        // Support contacts
         private string m_contactEmail = string.Empty;
         private string m_contactNumberUK = string.Empty;
         private string m_contactNumberUS = string.Empty;
         private string m_contactNumberHK = string.Empty;
 
-        //RDWB-4452
+        // Update types
         private List<UpdateType> m_updateTypes = new List<UpdateType>();
 
-        //RDWB-4452
+        // Permission categories
         private List<PermissionCategory> m_permissionCategories = new List<PermissionCategory>();
         
         #endregion
@@ -351,7 +351,6 @@ namespace Sollavo.TalvelixRtdServer
             set { m_productDisplayName = value; }
         }
 
-        //added for Redmine 3765.
         public int LimitWarningTimeLimitMinutes
         {
             get { return m_limitWarningTimeLimitMinutes; }
@@ -382,7 +381,6 @@ namespace Sollavo.TalvelixRtdServer
             set { m_logFileEnabled = value; }
         }
 
-        //added for Redmine 3790.
         public string LogFileLevel
         {
             get { return m_logFileLevel; }

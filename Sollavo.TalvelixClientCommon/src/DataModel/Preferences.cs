@@ -537,7 +537,7 @@ namespace Sollavo.TalvelixClientCommon.DataModel
             }
         }
         #endregion
-        #region BUG #42020 UPDATES URL from XML Schema definition version 2 changes
+        #region Support email (XML schema version 2)
         public string SupportEmail
         {
             set
