@@ -530,12 +530,7 @@ namespace Sollavo.Util.BaseTypes
                 }
             }
 
-            if (workBdr.Count == 0)
-            {
-                // Hands back a fresh empty set, not the shared Empty instance.
-                return new DateRangeSet();
-            }
-
+            // Even when nothing is left, this is a fresh set, not the shared Empty instance.
             return workBdr;
         }
 
@@ -564,10 +559,6 @@ namespace Sollavo.Util.BaseTypes
                 {
                     ret.Add(workingDr, true);
                 }
-            }
-            if (ret.Count == 0)
-            {
-                return new DateRangeSet();
             }
             return ret;
         }
