@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Sollavo.TalvelixApiCommon;
 using Sollavo.TalvelixClientCommon.DataModel;
 using Xunit;
@@ -36,6 +38,21 @@ namespace SollavoTalvelix.Tests.ClientCommon
 
             SharedData.DeleteFile();
             Assert.Null(SharedData.DeserializeFromXml());
+
+            // a file naming a type that is no part of SharedData is refused before that type is made
+            using (var stream = File.Create(SharedData.StoragePath))
+                new BinaryFormatter().Serialize(stream, new Foreign());
+            Assert.Null(SharedData.DeserializeFromXml());
+            Assert.False(Foreign.Made);
+            SharedData.DeleteFile();
+        }
+
+        [Serializable]
+        public class Foreign
+        {
+            public static bool Made;
+            [OnDeserialized]
+            void made(StreamingContext context) { Made = true; }
         }
 
         [Fact]

@@ -33,6 +33,8 @@ namespace SollavoTalvelix.Tests.UtilA
             Assert.Equal(new[] { D(1, 5), D(1, 6) }, days);
             Assert.Equal(4, R(1, 6, 1, 10).BusinessDays);        // Monday to Friday
             Assert.Equal(1, R(1, 10, 1, 13).BusinessDays);       // Friday over the weekend to Monday
+            Assert.Equal(4, R(1, 6, 1, 11).BusinessDays);        // Monday to Saturday
+            Assert.Equal(0, R(1, 11, 1, 12).BusinessDays);       // Saturday to Sunday
             Assert.Equal(R(1, 10, 1, 13), R(1, 12, 1, 13).AlignStartOnBusinessDay());
             Assert.Equal(R(1, 14, 5, 17), DateRange.Parse("14/01/2020-17/05/2020", "dd/MM/yyyy", '-'));
         }

@@ -44,7 +44,7 @@ namespace SollavoTalvelix.Tests.UtilA
         [Fact]
         public void ServiceExceptionsCrossBinaryFormatter()
         {
-            foreach (ServiceException sent in new ServiceException[] { new UserVisibleException("Try later"), new LockingException("quote") })
+            foreach (ServiceException sent in new ServiceException[] { new UserVisibleException("Try later", new IOException("disk full")), new LockingException("quote") })
             {
                 var stream = new MemoryStream();
                 new BinaryFormatter().Serialize(stream, sent);
@@ -52,7 +52,20 @@ namespace SollavoTalvelix.Tests.UtilA
                 var back = (ServiceException)new BinaryFormatter().Deserialize(stream);
                 Assert.Equal(sent.Message, back.Message);
                 Assert.True(back.IsClientFriendly);
+                Assert.Equal(sent.InnerException?.Message, back.InnerException?.Message);
             }
+        }
+
+        [Fact]
+        public void ServiceExceptionDetailsAndAnEmptyOne()
+        {
+            var empty = new LockingException();
+            Assert.False(empty.IsClientFriendly);
+            Assert.Null(empty.FriendlyMessage);
+
+            string html = new ServiceException("Import failed", new IOException("<b>prices.csv</b> is locked"), true).getInfoHTML();
+            Assert.Contains("Message: &lt;b&gt;prices.csv&lt;/b&gt; is locked<br />", html);
+            Assert.DoesNotContain("<b>", html);
         }
 
         [Fact]

@@ -68,6 +68,11 @@ namespace SollavoTalvelix.Tests.UtilA
                 while (multi.MoveNext()) seen.Add(multi.Current);
             Assert.Equal(new object[] { 1, 2, 3, 1, 2, 3 }, seen);
             Assert.Null(multi.Current);
+
+            var query = new MultiEnumerator();                          // an iterator cannot reset
+            query.add(System.Linq.Enumerable.Where(new[] { 4, 5 }, i => i > 4).GetEnumerator());
+            Assert.True(query.MoveNext());
+            Assert.Equal(5, query.Current);
         }
 
         [Fact]

@@ -102,8 +102,9 @@ namespace SollavoTalvelix.Tests.UtilA
             new XMLDataProvider(new[] { Key("Funds", 7) });                   // served from the cache
             Assert.Equal(1, Hits("/funds/7.xml"));
 
-            // keys and contexts that differ only in a name are not equal
+            // keys and contexts that differ only in a name are not equal; a null value hashes
             Assert.NotEqual(key, new XMLDataKey("Funds", new Dictionary<string, object> { { "Code", 7 } }));
+            Assert.Contains(Key("Funds", null), new HashSet<XMLDataKey> { Key("Funds", null) });
             var other = new XMLDataContext();
             other.setVariable("query", "growth");
             other.setVariable("launch", "2020-01-01");

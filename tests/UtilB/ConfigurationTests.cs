@@ -92,7 +92,8 @@ namespace SollavoTalvelix.Tests.UtilB
             public class Feed { [System.Xml.Serialization.XmlAttribute] public string name; }
             public System.Collections.Generic.List<Feed> Feeds = new System.Collections.Generic.List<Feed>();
             public MergedFeeds() { }
-            public MergedFeeds(string dir) : base(dir, "feeds.xml", true) { }
+            public MergedFeeds(string dir, bool isMergeFileFormat = true, bool isEnvVarReplacementAllowed = true)
+                : base(dir, "feeds.xml", isMergeFileFormat, isEnvVarReplacementAllowed) { }
             public static MergedFeeds check(MergedFeeds feeds) { return (MergedFeeds)checkInstance(feeds); }
             public string Names { get { return string.Join(",", Feeds.ConvertAll(f => f.name)); } }
         }
@@ -111,6 +112,26 @@ namespace SollavoTalvelix.Tests.UtilB
             write("feeds.xml", MERGE.Replace("<ReloadDelay>0", "<ReloadDelay>1"));
             feeds = MergedFeeds.check(feeds);
             Assert.Equal(new object[] { 1, "fx,rates" }, new object[] { feeds.ReloadDelay, feeds.Names });
+        }
+
+        [Fact]
+        public void ConfigWithoutVariableReplacementKeepsItWhenReloaded()
+        {
+            const string FEEDS = "<MergedFeeds><ReloadDelay>0</ReloadDelay><Feeds><Feed name='%SOLLAVO_NOT_SET%'/>";
+            write("feeds.xml", FEEDS + "</Feeds></MergedFeeds>", 30);
+            ConfigEnvironment previous = ConfigEnvironment.Instance;
+            ConfigEnvironment.Instance = new ConfigEnvironment();
+            try
+            {
+                var feeds = (MergedFeeds)new MergedFeeds(m_dir, false, false).load();
+                write("feeds.xml", FEEDS + "<Feed name='rates'/></Feeds></MergedFeeds>");
+                feeds = MergedFeeds.check(feeds);
+                Assert.Equal("%SOLLAVO_NOT_SET%,rates", feeds.Names);
+            }
+            finally
+            {
+                ConfigEnvironment.Instance = previous;
+            }
         }
 
         [Fact]

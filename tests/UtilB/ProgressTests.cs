@@ -15,10 +15,11 @@ namespace SollavoTalvelix.Tests.UtilB
             {
                 ISimpleProgressMonitor monitor = progress;
                 bool? cancelledWhenHidden = null;
+                progress.Finished = (s, e) => cancelledWhenHidden = monitor.IsCancelled;
                 monitor.init("Import", 3);
                 Assert.True(progress.Visible);
                 Assert.Equal("Import", progress.Text);
-                progress.Finished = (s, e) => { if (!progress.Visible) cancelledWhenHidden = monitor.IsCancelled; };
+                Assert.Null(cancelledWhenHidden);                       // showing the window finishes nothing
 
                 monitor.increment(1);
                 monitor.increment(1, "Loading prices");

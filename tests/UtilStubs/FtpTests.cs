@@ -42,6 +42,7 @@ namespace SollavoTalvelix.Tests.UtilStubs
                 string copy = Path.Combine(m_local, "copy.dat");
                 Assert.True(ftp.downloadFile(copy, "wrapped.dat"));
                 Assert.Equal(m_content, File.ReadAllBytes(copy));
+                ftp.disconnect();                               // the next call connects again
                 Assert.True(ftp.deleteFile("wrapped.dat"));
                 Assert.False(ftp.fileExists("wrapped.dat"));
             }

@@ -156,14 +156,17 @@ namespace Sollavo.Util.BaseTypes
             get
             {
                 int t1 = DaysExclusive;
-                // Each whole week adds five weekdays and the leftover days count in full. Example:
-                // Monday to the following Wednesday is 9 days exclusive, 1*5 + 2 = 7.
-                int ret = (t1/7)*5 + (t1%7);
-                // DayOfWeek runs Sunday = 0 to Saturday = 6, so a smaller end value means the
-                // leftover days wrapped over a weekend and its two days are taken off.
-                if(m_toDate.DayOfWeek < m_fromDate.DayOfWeek)
+                // Each whole week adds five weekdays, and each leftover day after the start counts
+                // unless it is a Saturday or Sunday. Example: Monday to the following Wednesday is
+                // 9 days exclusive, 1*5 + 2 = 7; Monday to Saturday is 4.
+                int ret = (t1/7)*5;
+                for (int i = 1; i <= t1%7; i++)
                 {
-                    ret -= 2;
+                    DayOfWeek day = m_fromDate.AddDays(i).DayOfWeek;
+                    if (day != DayOfWeek.Saturday && day != DayOfWeek.Sunday)
+                    {
+                        ret++;
+                    }
                 }
                 return ret;
             }

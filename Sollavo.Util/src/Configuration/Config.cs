@@ -202,6 +202,7 @@ namespace Sollavo.Util.Configuration
 			config.FullFileName = m_fullFileName;
 			config.Uri = m_uri;
 			config.IsMergeFileFormat = IsMergeFileFormat;
+			config.IsEnvVarReplacementAllowed = IsEnvVarReplacementAllowed;
 			return config;
 		}
 

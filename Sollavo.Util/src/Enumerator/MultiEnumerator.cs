@@ -28,7 +28,8 @@ namespace Sollavo.Util.Enumerator
 		#region IEnumerator Members
 
 		/// <summary>
-		/// Inner enumerators are not reset here. Each one is reset when MoveNext reaches it again.
+		/// Inner enumerators are not reset here. Each one that can reset is reset when MoveNext
+		/// reaches it again.
 		/// </summary>
 		public void Reset()
 		{
@@ -83,9 +84,15 @@ namespace Sollavo.Util.Enumerator
 				m_index++;
 				if (CurrentEnumerator!=null)
 				{
-					// Reset before the first MoveNext so each one starts from its beginning. An
-					// enumerator whose Reset throws cannot be chained.
-					CurrentEnumerator.Reset();
+					// Reset before the first MoveNext so each one starts from its beginning. One
+					// that cannot reset, such as an iterator's, is taken from where it stands.
+					try
+					{
+						CurrentEnumerator.Reset();
+					}
+					catch (NotSupportedException)
+					{
+					}
                     success = CurrentEnumerator.MoveNext();
                     trueWhenFailed = !success;
 				}

@@ -176,8 +176,9 @@ namespace Sollavo.Util.Exceptions
 			get
 			{
 				// The flag is read back from the stored message, not from a separate field, so it
-				// survives serialization of m_message alone.
-				return isClientFriendly(m_message);
+				// survives serialization of m_message alone. No message, as after the parameterless
+				// constructor, is not client friendly.
+				return m_message != null && isClientFriendly(m_message);
 			}
 		}
 
@@ -186,7 +187,8 @@ namespace Sollavo.Util.Exceptions
 		/// </summary>
 		public string FriendlyMessage
 		{
-			get { return getMessage(m_message);}
+			// Null when there is no message, as after the parameterless constructor.
+			get { return m_message != null ? getMessage(m_message) : null;}
 		}
 
 		/// <summary>
@@ -245,15 +247,17 @@ namespace Sollavo.Util.Exceptions
 		private string getInfo(bool html)
 		{
 			string lineBreak = html ? LINE_BREAK_HTML : LINE_BREAK_TEXT;
+			// In HTML the names, messages and stack traces are encoded, so markup in them shows as text.
+			Func<string, string> asText = text => html ? HttpUtility.HtmlEncode(text) : text;
 
 			System.Type t = this.GetType();
 			System.Text.StringBuilder builder = new StringBuilder();
-			builder.Append("Exception Details: " + t.FullName + ":" + this.Message);
+			builder.Append("Exception Details: " + asText(t.FullName) + ":" + asText(this.Message));
 			builder.Append(lineBreak);
 			builder.Append("Source Namespace: ");
 			// TargetSite is null for an exception that was constructed but never thrown, hence the
 			// empty fallback.
-			builder.Append(this.TargetSite != null ? this.TargetSite.DeclaringType.FullName : "");
+			builder.Append(this.TargetSite != null ? asText(this.TargetSite.DeclaringType.FullName) : "");
 			builder.Append(lineBreak);
 			builder.Append(lineBreak);
 			builder.Append(lineBreak);
@@ -267,14 +271,14 @@ namespace Sollavo.Util.Exceptions
 				builder.Append(System.Environment.NewLine);
 
 				t = inner.GetType();
-				builder.Append("[" + t.FullName + "]");
+				builder.Append("[" + asText(t.FullName) + "]");
 				builder.Append(lineBreak);
 				builder.Append("Source Namespace: ");
-				builder.Append(inner.TargetSite != null ? inner.TargetSite.DeclaringType.FullName : "");
+				builder.Append(inner.TargetSite != null ? asText(inner.TargetSite.DeclaringType.FullName) : "");
 				builder.Append(lineBreak);
-				builder.Append("Message: " + inner.Message);
+				builder.Append("Message: " + asText(inner.Message));
 				builder.Append(lineBreak);
-				builder.Append("Stack trace: " + inner.StackTrace);
+				builder.Append("Stack trace: " + asText(inner.StackTrace));
 				builder.Append(lineBreak);
 				builder.Append(lineBreak);
 			}
@@ -290,9 +294,11 @@ namespace Sollavo.Util.Exceptions
 		/// property names and value types to pass to the constructor.</param>
 		/// <param name="context">The streaming context. <seealso cref="System.Runtime.Serialization.StreamingContext"/></param>
 		protected ServiceException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+			: base(info, context)
 		{
-			// The key must match the one written in GetObjectData. It restores the tagged message
-			// so FriendlyMessage and IsClientFriendly work after deserialization.
+			// The base restores the inner exception and stack trace. The key must match the one
+			// written in GetObjectData. It restores the tagged message so FriendlyMessage and
+			// IsClientFriendly work after deserialization.
 			m_message = info.GetString("m_message");
 		}
 

@@ -99,9 +99,9 @@ namespace Sollavo.Util.Progress
 		}
 		
 		public EventHandler Finished {
-			// Subscribe-only. The handler runs on every visibility change: the Show in init as
-			// well as the Hide in finish.
-			set { VisibleChanged += value; }
+			// Subscribe-only. The handler runs when the window is hidden, as by finish, not when
+			// init shows it.
+			set { VisibleChanged += (sender, e) => { if (!Visible) value(sender, e); }; }
 		}
 		#endregion
 		

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Xml.Serialization;
@@ -269,6 +272,7 @@ namespace Sollavo.Util.Serialization {
             T obj = null;
             using (FileStream fs = createFileStream(isolatedStorageFolder, path)) {
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new ExpectedTypesBinder();
                 obj = formatter.Deserialize(fs) as T;
             }
             return obj;
@@ -360,5 +364,53 @@ namespace Sollavo.Util.Serialization {
             }
         }
         #endregion
+
+        /// <summary>
+        /// Lets a binary file name only the types that make up T: T, the types of its serialized
+        /// fields, their generic arguments and elements, and for a Dictionary the comparer and
+        /// pairs it writes. Any other type in the file stops the load with a SerializationException.
+        /// </summary>
+        private sealed class ExpectedTypesBinder : SerializationBinder {
+            private readonly Dictionary<string, Type> m_expectedTypes = new Dictionary<string, Type>();
+
+            public ExpectedTypesBinder() {
+                addExpectedType(typeof(T));
+            }
+
+            private void addExpectedType(Type type) {
+                if (type.FullName == null || m_expectedTypes.ContainsKey(type.FullName)) {
+                    return;
+                }
+                m_expectedTypes.Add(type.FullName, type);
+                if (type.HasElementType) {
+                    addExpectedType(type.GetElementType());
+                }
+                if (type.IsGenericType) {
+                    Type[] arguments = type.GetGenericArguments();
+                    foreach (Type argument in arguments) {
+                        addExpectedType(argument);
+                    }
+                    if (type.GetGenericTypeDefinition() == typeof(Dictionary<,>)) {
+                        addExpectedType(typeof(KeyValuePair<,>).MakeGenericType(arguments));
+                        addExpectedType(typeof(EqualityComparer<>).MakeGenericType(arguments[0]).GetProperty("Default").GetValue(null).GetType());
+                    }
+                }
+                for (Type declaring = type; declaring != null; declaring = declaring.BaseType) {
+                    foreach (FieldInfo field in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                        if (!field.IsNotSerialized) {
+                            addExpectedType(field.FieldType);
+                        }
+                    }
+                }
+            }
+
+            public override Type BindToType(string assemblyName, string typeName) {
+                Type type;
+                if (!m_expectedTypes.TryGetValue(typeName, out type)) {
+                    throw new SerializationException(string.Format("The file names the type {0}, which is no part of {1}.", typeName, typeof(T).FullName));
+                }
+                return type;
+            }
+        }
     }
 }

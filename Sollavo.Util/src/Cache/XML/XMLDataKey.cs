@@ -139,14 +139,15 @@ namespace Sollavo.Util.Cache.XML
 
     /// <summary>
     /// XOR of the namespace hash with every value hash, so the order of the pairs has no effect.
-    /// Key names are not hashed, so {a=1} and {b=1} collide but still differ under Equals.
+    /// Key names are not hashed, so {a=1} and {b=1} collide but still differ under Equals. A null
+    /// value hashes as 0.
     /// </summary>
     public override int GetHashCode()
     {
       int hash = m_dataNamespace.GetHashCode();
       foreach (string key in m_keyValueMap.Keys)
       {
-        hash = hash ^ m_keyValueMap[key].GetHashCode();
+        hash = hash ^ (m_keyValueMap[key] != null ? m_keyValueMap[key].GetHashCode() : 0);
       }
       return hash;
 

@@ -266,9 +266,6 @@ namespace Sollavo.Util.FTP.Wrapper
             }
         }
 
-        /// <summary>
-        /// Returns null once disconnect has run.
-        /// </summary>
         private ExFTPConnection FtpConnection
         {
             get { return m_ftpConnection; }
@@ -435,7 +432,7 @@ namespace Sollavo.Util.FTP.Wrapper
         //      Builds a complete list of ftp connection details in a string
         public string getConnectionDetails()
         {
-            // Empty when there is no connection object, for example after disconnect.
+            // Empty when there is no connection object.
             string connectionDetails = string.Empty;
             if (FtpConnection != null)
             {
@@ -631,8 +628,8 @@ namespace Sollavo.Util.FTP.Wrapper
         //      Closes the current connection to the FTP Server.
         public void disconnect()
         {
-            // The connection object is dropped even when not connected. Later calls that reach
-            // FtpConnection find none.
+            // The connection object and its settings stay, so a later checkConnection can connect
+            // and log in again.
             resetLastError();
             if (Connected)
             {
@@ -647,7 +644,6 @@ namespace Sollavo.Util.FTP.Wrapper
                     catch (Exception e) { }
                 }
             }
-            m_ftpConnection = null;
             m_connected = false;
         }
 
