@@ -1730,9 +1730,8 @@ namespace Sollavo.TalvelixComAddin
                 TalvelixFormulaParam modifier = formulaParams.Modifier.Clone();
                 try
                 {
-                    // This dereferences Rank even when it is null, which the rank calculation
-                    // above allows.
-                    formulaParams.Modifier.Value = getUpdatedModifierValue(formulaParams.Modifier.Value, i, formulaParams.Rank.IsLiteral);
+                    // No Rank counts as a non-literal one, as in the rank calculation above.
+                    formulaParams.Modifier.Value = getUpdatedModifierValue(formulaParams.Modifier.Value, i, formulaParams.Rank != null && formulaParams.Rank.IsLiteral);
                     // Write this formula
                     ret = WriteToCell(activeWindow.ActiveCell, formulaParams.ToString(), isDateValue);
                 }

@@ -64,6 +64,34 @@ namespace SollavoTalvelix.Tests.Pane
         }
 
         /// <summary>
+        /// A literal rank of zero or of text is no rank: the form opens with its first rank.
+        /// </summary>
+        [Fact]
+        public void Literal_ranks_of_zero_or_text_keep_the_first_rank()
+        {
+            var failures = new System.Collections.Generic.List<System.Exception>();
+            System.Threading.ThreadExceptionEventHandler failed = (sender, e) => failures.Add(e.Exception);
+            Application.ThreadException += failed;      // an exception in Load would come here
+            try
+            {
+                foreach (string rank in new[] { "0", "top" })
+                    using (var constituent = new ConstituentDataIdentifierForm(rankTypes(), "Market=FTSE100;RankType=TopByVolume;Rank=" + rank))
+                    using (var account = new AccountPerformanceIdentifierForm(new System.Collections.Generic.List<string> { "ACCOUNT", "RANKTYPE", "RANK" },
+                        "Account=ACC-1001;RankType=TopByVolume;Rank=" + rank, rankTypes()))
+                    {
+                        constituent.Show();
+                        account.Show();
+                        Assert.Equal(new[] { "1", "1" }, new[] { constituent.Rank, account.Rank });
+                    }
+            }
+            finally
+            {
+                Application.ThreadException -= failed;
+            }
+            Assert.Empty(failures);
+        }
+
+        /// <summary>
         /// An identifier of the older form "entity;rank;rank type" selects its rank type, and its
         /// rank is kept up to that type's maximum, above the designer's 20.
         /// </summary>

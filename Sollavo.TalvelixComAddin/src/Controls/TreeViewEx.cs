@@ -437,9 +437,9 @@ namespace Sollavo.TalvelixComAddin.Controls
         /// <returns>Collection of nodes</returns>
         private List<TreeNode> FindAnchorNodes(TreeNodeEx rootNode, ApiProperty prop)
         {
-            // bFound records that at least one group is hidden. The root node is then added once,
-            // however many hidden groups the field has.
-            bool bFound = false;
+            // bFound records that at least one group is hidden, or that the field has no group. The
+            // root node is then added once, however many hidden groups the field has.
+            bool bFound = prop.Groups.Count == 0;
             List<TreeNode> nodes = new List<TreeNode>();
 
             // Find group nodes

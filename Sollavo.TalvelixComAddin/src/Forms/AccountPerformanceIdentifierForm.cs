@@ -248,10 +248,10 @@ namespace Sollavo.TalvelixComAddin.Forms
                     {
                         if(m_idParams.Rank.IsLiteral)
                         {
-                            // A literal rank must be an integer string. A negative value leaves
-                            // numRank at its current value.
-                            int val = Convert.ToInt32(m_idParams.Rank.Value);
-                            if (val > -1)
+                            // A rank that is not a whole number above zero leaves numRank at its
+                            // current value.
+                            int val;
+                            if (int.TryParse(m_idParams.Rank.Value, out val) && val > 0)
                             {
                                 // Values over the maximum are clamped. For example, with a maximum
                                 // of 20, a stored 50 becomes 20.

@@ -88,11 +88,11 @@ namespace Sollavo.TalvelixComAddin.Forms
                     {
                         if (m_idParams.Rank.IsLiteral)
                         {
-                            // A literal rank must be an integer string. Negative values leave the
-                            // rank unchanged, and values above the maximum are clamped, so 50 with
-                            // a maximum of 10 gives 10.
-                            int val = Convert.ToInt32(m_idParams.Rank.Value);
-                            if (val > -1)
+                            // A rank that is not a whole number above zero leaves the rank
+                            // unchanged, and values above the maximum are clamped, so 50 with a
+                            // maximum of 10 gives 10.
+                            int val;
+                            if (int.TryParse(m_idParams.Rank.Value, out val) && val > 0)
                             {
                                 if (val > this.numRank.Maximum)
                                 {
