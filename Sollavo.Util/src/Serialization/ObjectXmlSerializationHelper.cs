@@ -272,7 +272,7 @@ namespace Sollavo.Util.Serialization {
             T obj = null;
             using (FileStream fs = createFileStream(isolatedStorageFolder, path)) {
                 BinaryFormatter formatter = new BinaryFormatter();
-                formatter.Binder = new ExpectedTypesBinder();
+                formatter.Binder = ExpectedTypesBinder.Instance;
                 obj = formatter.Deserialize(fs) as T;
             }
             return obj;
@@ -369,11 +369,15 @@ namespace Sollavo.Util.Serialization {
         /// Lets a binary file name only the types that make up T: T, the types of its serialized
         /// fields, their generic arguments and elements, and for a Dictionary the comparer and
         /// pairs it writes. Any other type in the file stops the load with a SerializationException.
+        /// The types depend on T alone, so one binder per T is built, at the first binary load, and
+        /// only read after that.
         /// </summary>
         private sealed class ExpectedTypesBinder : SerializationBinder {
+            public static readonly ExpectedTypesBinder Instance = new ExpectedTypesBinder();
+
             private readonly Dictionary<string, Type> m_expectedTypes = new Dictionary<string, Type>();
 
-            public ExpectedTypesBinder() {
+            private ExpectedTypesBinder() {
                 addExpectedType(typeof(T));
             }
 
